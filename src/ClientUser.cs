@@ -11,8 +11,8 @@ public class ClientUser
 	static public string serviceUrl = "http://services.wordgame.example/services/WordGame";
 	static public string serviceIp2Location = "http://api.ipstack.com/{0}?access_key=YOUR_IPSTACK_ACCESS_KEY&format=1";
 	static public string translateUrl = "https://translate.googleapis.com/translate_a/single?client=gtx&sl=en&tl=vi&dt=t&q={WORD}";
-	const string masterServiceUrl = "http://services.wordgame.example/services/WordGame";
-	const string contentUrl       = "http://services.wordgame.example/services/Content/";
+	static public string masterServiceUrl = "http://services.wordgame.example/services/WordGame";
+	static public string contentUrl       = "http://services.wordgame.example/services/Content/";
 	static public string deviceid = string.Empty;
 	static public string fbid     = string.Empty;
 	static public string lang     = "en";
@@ -116,7 +116,7 @@ public class ClientUser
 		return GetServiceUrl (serviceUrl, serviceName, values);
 	}
 
-	public static WWW PosService (string serviceName, Dictionary<string, string> values)
+	public static WWW PosService (string serviceName, Dictionary<string, string> values = null)
 	{
 		WWWForm url = new WWWForm ();
 		url.AddField ("id", deviceid);

@@ -87,10 +87,12 @@ public class MenuOnline : MonoBehaviour
 		FacebookController.instance.onFacebookLoginFailed += OnFaceBookLoginFailed;
 		FacebookController.instance.onFacebookLoginUpdateComplete += OnFaceBookUpdateCompleted;
 		FacebookController.instance.onFacebookLoginComplete += OnFaceBookLoginCompleted;
+		FacebookController.instance.onFacebookLoginComplete += OnFacebookLoginComplete;
 		FacebookController.instance.onShareLinkComplete += OnShareGameComplete;
 		FacebookController.instance.onAppRequestComplete += OnAppRequestComplete;
 		OnlineMessageController.Instance.OnJoiningToRoom += OnJoiningToRoom;
 		PhotonController.Instance.OnJoinRoomFailed += OnJoinToRoomFailed;
+		PhotonController.Instance.OnConnectionFailed += OnConnectionFailed;
 		if(PhotonNetwork.connected) {
 			PhotonNetwork.Disconnect();
 		}
@@ -433,7 +435,7 @@ public class MenuOnline : MonoBehaviour
 			FacebookController.instance.ShareLink ();
 			pendingAction = null;
 		} else if (pendingAction == "invite") {
-			invitePanel.transform.Find ("invitePanel").GetComponent<Image> ().sprite = myAvatar.sprite;
+			invitePanel.transform.GetChild (0).Find ("Avatar").GetComponent<Image> ().sprite = myAvatar.sprite;
 			invitePanel.SetActive (true);
 			pendingAction = null;
 		}
@@ -458,10 +460,12 @@ public class MenuOnline : MonoBehaviour
 		FacebookController.instance.onFacebookLoginFailed -= OnFaceBookLoginFailed;
 		FacebookController.instance.onFacebookLoginUpdateComplete -= OnFaceBookUpdateCompleted;
 		FacebookController.instance.onFacebookLoginComplete -= OnFaceBookLoginCompleted;
+		FacebookController.instance.onFacebookLoginComplete -= OnFacebookLoginComplete;
 		FacebookController.instance.onShareLinkComplete -= OnShareGameComplete;
 		FacebookController.instance.onAppRequestComplete -= OnAppRequestComplete;
 		OnlineMessageController.Instance.OnJoiningToRoom -= OnJoiningToRoom;
 		PhotonController.Instance.OnJoinRoomFailed -= OnJoinToRoomFailed;
+		PhotonController.Instance.OnConnectionFailed -= OnConnectionFailed;
 	}
 
 	void OnConnectionFailed ()

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 public class MultiplayerController : MonoBehaviour, IPunObservable

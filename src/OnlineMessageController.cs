@@ -49,7 +49,7 @@ public class OnlineMessageController : MonoBehaviour
 {
     private float remainTime = 0;
     private bool isUpdating = false;
-    public PlayerStatus status = PlayerStatus.Avaiable;
+    public PlayerStatus status = PlayerStatus.Available;
     public float timeToUpdate = 4f;
     public System.Action OnUpdateFriendStatus;
     public System.Action OnRequestRefused;
@@ -293,7 +293,7 @@ public class OnlineMessageController : MonoBehaviour
         yield return w;
         if (w.error != null && w.error.Length > 0)
         {
-            status = PlayerStatus.Avaiable;
+            status = PlayerStatus.Available;
             OnSendFailed();
         }
         else if (w.text == "true")
@@ -307,7 +307,7 @@ public class OnlineMessageController : MonoBehaviour
         else
         {
             // When the server does not answer "true", the status goes back to the value saved
-            // under CURRENT_STATUS, not to Avaiable.
+            // under CURRENT_STATUS, not to Available.
             status = (PlayerStatus)PlayerPrefs.GetInt("CURRENT_STATUS");
             OnSendFailed();
         }

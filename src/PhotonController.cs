@@ -2,7 +2,6 @@ using Facebook.Unity;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Doozy.Engine.UI;
 
 /// <summary>
 /// Connects to Photon and creates or joins the two-player room. action records what to do once the

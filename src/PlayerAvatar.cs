@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Spine.Unity;
-using DG.Tweening;
 
 /// <summary>
 /// Plays the mascot's eating animation when a word is found, and otherwise cycles its idle

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Doozy.Engine.UI;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

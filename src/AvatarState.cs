@@ -1,0 +1,6 @@
+public enum AvatarState
+{
+    Idle,
+    Eating,
+    Funy
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BaseController : MonoBehaviour
+{
+	protected virtual void Start ()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public enum BonusType
+{
+    SwapWord,
+    WordCompound,
+    WordMatch
+}

@@ -1,0 +1,4 @@
+public enum DialogShow
+{
+    REPLACE_CURRENT
+}

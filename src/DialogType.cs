@@ -1,0 +1,8 @@
+public enum DialogType
+{
+    Shop,
+    InviteRequest,
+    InvitePlay,
+    RequestStatus,
+    DailyChallenge
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class FBUser
+{
+	public string id;
+	public string name;
+}

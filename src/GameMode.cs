@@ -1,0 +1,6 @@
+public enum GameMode
+{
+    Home,
+    Challenge,
+    Online
+}

@@ -1,0 +1,6 @@
+public enum GameStatus
+{
+    Init,
+    Playing,
+    Finished
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class InvitableFriend
+{
+	public string id;
+}

@@ -1,0 +1,9 @@
+public enum PlayerStatus
+{
+    Available,
+    Busy,
+    Offline,
+    PendingRoom,
+    PendingPlayer,
+    Playing
+}

@@ -1,0 +1,6 @@
+public enum RequestResult
+{
+    None,
+    Offline,
+    Refused
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using GoogleMobileAds.Api;
+
+public class RewardedButton : MonoBehaviour
+{
+	public void OnClick ()
+	{
+		RewardBasedVideoAd.Instance.Show ();
+	}
+}

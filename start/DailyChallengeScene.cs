@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class DailyChallengeScene
+{
+    public static void Build ()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class OnlineModeScene
+{
+    public static void Build ()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public static class PuzzleScenes
+{
+    public static void BuildMenu ()
+    {
+    }
+
+    public static void BuildPuzzle ()
+    {
+    }
+}

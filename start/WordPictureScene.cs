@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class WordPictureScene
+{
+    public static void Build ()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Photon PUN's PhotonTargets: who runs an RPC.
+public enum PhotonTargets
+{
+    All,
+    Others,
+    MasterClient
+}

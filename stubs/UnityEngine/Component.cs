@@ -1,0 +1,34 @@
+// Stand-in for the engine's Component: a part of a GameObject.
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        public GameObject gameObject { get; internal set; }
+
+        public Transform transform
+        {
+            get { return gameObject.transform; }
+        }
+
+        public override string name
+        {
+            get { return gameObject.name; }
+            set { gameObject.name = value; }
+        }
+
+        public T GetComponent<T> ()
+        {
+            return gameObject.GetComponent<T> ();
+        }
+
+        public T GetComponentInChildren<T> ()
+        {
+            return gameObject.GetComponentInChildren<T> ();
+        }
+
+        public T[] GetComponentsInChildren<T> ()
+        {
+            return gameObject.GetComponentsInChildren<T> ();
+        }
+    }
+}

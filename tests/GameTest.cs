@@ -1,0 +1,130 @@
+// What every test stands on: a fresh servers' stand-in on free ports, a fresh data folder (a new device), the game's
+// statics as at launch, and the start's scene setups run on the engine loop.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using WordGameServer;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected readonly GameServer server;
+    protected readonly string dataPath = Path.Combine (Path.GetTempPath (), "wordgame-test-" + Guid.NewGuid ().ToString ("N"));
+    protected readonly string serverUrl;
+    protected readonly string photonAddress;
+
+    protected GameTest (double botAfter = 2)
+    {
+        int http = FreePort (), photon = FreePort ();
+        server = new GameServer (http, photon, botAfter);
+        server.Start ();
+        serverUrl = "http://127.0.0.1:" + http;
+        photonAddress = "127.0.0.1:" + photon;
+        Environment.SetEnvironmentVariable ("WORDGAME_SERVER", serverUrl);
+        Environment.SetEnvironmentVariable ("PHOTON_SERVER", photonAddress);
+        Environment.SetEnvironmentVariable ("UNITY_DATA_PATH", dataPath);
+        Environment.SetEnvironmentVariable ("FACEBOOK_USER", null);
+        Engine.Reset ();
+        PhotonNetwork.Disconnect ();
+        PhotonNetwork.offlineMode = false;
+        string[] sdks = { "Facebook.Unity", "GoogleMobileAds.Api" };
+        foreach (Type t in typeof(Facebook.Unity.FB).Assembly.GetTypes ().Where (t => sdks.Contains (t.Namespace)).Concat (typeof(MenuOnline).Assembly.GetTypes ()))
+            ResetStatics (t);
+        Settings.Apply ();
+        Engine.WaitForRequests = true;
+    }
+
+    /// <summary>Static fields as at launch: cleared, then the type's initializers run again.</summary>
+    static void ResetStatics (Type t)
+    {
+        if (t.IsGenericTypeDefinition)
+            return;
+        foreach (FieldInfo f in t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+            if (!f.IsLiteral && !f.IsInitOnly)
+                f.SetValue (null, f.FieldType.IsValueType ? Activator.CreateInstance (f.FieldType) : null);
+        }
+        t.TypeInitializer?.Invoke (null, null);
+    }
+
+    static int FreePort ()
+    {
+        TcpListener l = new TcpListener (IPAddress.Loopback, 0);
+        l.Start ();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop ();
+        return port;
+    }
+
+    public virtual void Dispose ()
+    {
+        Engine.Reset ();
+        PhotonNetwork.Disconnect ();
+        server.Stop ();
+        try {
+            Directory.Delete (dataPath, true);
+        } catch (IOException) {
+        }
+    }
+
+    protected void Open (string scene)
+    {
+        Scenes.Open (scene);
+        Run (0.1f);
+    }
+
+    protected void Run (float seconds)
+    {
+        Engine.Run (seconds);
+    }
+
+    /// <summary>Runs frames until the condition holds, failing after the given game time.</summary>
+    protected void RunUntil (Func<bool> condition, float seconds = 30, string what = null)
+    {
+        float end = UnityEngine.Time.time + seconds;
+        while (!condition ()) {
+            Assert.True (UnityEngine.Time.time < end, "timed out waiting for " + (what ?? "the condition") + "\n" + Host.Show (null));
+            Engine.Frame (1 / 30f);
+        }
+    }
+
+    protected static GameObject Find (string path)
+    {
+        return Host.Find (path);
+    }
+
+    protected static bool Shows (string path)
+    {
+        try {
+            return Find (path).activeInHierarchy;
+        } catch (ArgumentException) {
+            return false;
+        }
+    }
+
+    protected static string TextOf (string path)
+    {
+        return Find (path).GetComponentInChildren<Text> ().text;
+    }
+
+    protected static void Tap (string path)
+    {
+        Assert.Equal ("ok", Host.Tap (Find (path)));
+    }
+
+    protected static void Type (string path, string text)
+    {
+        Find (path).GetComponent<InputField> ().text = text;
+    }
+
+    protected static string Toast ()
+    {
+        return global::Toast.instance.panel.activeSelf ? global::Toast.instance.messageText.text : null;
+    }
+}
