@@ -32,8 +32,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable ("UNITY_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable ("FACEBOOK_USER", null);
         Engine.Reset ();
-        PhotonNetwork.Disconnect ();
-        PhotonNetwork.offlineMode = false;
+        PhotonNetwork.Reset ();
         string[] sdks = { "Facebook.Unity", "GoogleMobileAds.Api" };
         foreach (Type t in typeof(Facebook.Unity.FB).Assembly.GetTypes ().Where (t => sdks.Contains (t.Namespace)).Concat (typeof(MenuOnline).Assembly.GetTypes ()))
             ResetStatics (t);
@@ -65,7 +64,7 @@ public abstract class GameTest : IDisposable
     public virtual void Dispose ()
     {
         Engine.Reset ();
-        PhotonNetwork.Disconnect ();
+        PhotonNetwork.Reset ();
         server.Stop ();
         try {
             Directory.Delete (dataPath, true);
@@ -92,6 +91,16 @@ public abstract class GameTest : IDisposable
             Assert.True (UnityEngine.Time.time < end, "timed out waiting for " + (what ?? "the condition") + "\n" + Host.Show (null));
             Engine.Frame (1 / 30f);
         }
+    }
+
+    /// <summary>Opens Home on this device as a new player and signs up as a guest; returns once the friends tab shows.</summary>
+    protected void SignUp (string name)
+    {
+        Open ("Home");
+        RunUntil (() => Shows ("Home/loginPanel") && TextOf ("Home/loginPanel/country") != string.Empty, 30, "the login panel");
+        Type ("Home/loginPanel/inputName", name);
+        Tap ("Home/loginPanel/OnLoginPanelOK");
+        RunUntil (() => ClientUser.user.UserId > 0 && Shows ("Home/FriendListFB"), 30, "the login");
     }
 
     protected static GameObject Find (string path)

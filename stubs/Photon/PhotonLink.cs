@@ -91,16 +91,7 @@ class PhotonLink
             closed = true;
             writer = null;
             if (client != null)
-            {
-                try
-                {
-                    client.Client.Shutdown (SocketShutdown.Both);
-                }
-                catch (Exception)
-                {
-                }
                 client.Close ();
-            }
         }
     }
 

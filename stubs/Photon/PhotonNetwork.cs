@@ -15,6 +15,7 @@ using UnityEngine;
 public static class PhotonNetwork
 {
     const float SerializeInterval = 0.2f;
+    static readonly string[] roomOps = { "enter", "exit", "player", "room", "rpc", "ser" };
     static readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action> ();
     static readonly List<PhotonPlayer> others = new List<PhotonPlayer> ();
     static PhotonLink link;
@@ -73,13 +74,9 @@ public static class PhotonNetwork
     {
         offlineMode = false;
         if (state != ConnectionState.Disconnected)
-        {
-            Debug.LogError ("ConnectUsingSettings: already connected or connecting");
             return false;
-        }
         state = ConnectionState.Connecting;
-        PhotonLink l = new PhotonLink (Environment.GetEnvironmentVariable ("PHOTON_SERVER") ?? "127.0.0.1:5055");
-        link = l;
+        PhotonLink l = link = new PhotonLink (Environment.GetEnvironmentVariable ("PHOTON_SERVER") ?? "127.0.0.1:5055");
         l.Open (m => inbox.Enqueue (() => {
             if (link == l)
                 Receive (m);
@@ -101,13 +98,12 @@ public static class PhotonNetwork
 
     public static bool LeaveRoom ()
     {
-        if (!offline && (room != null || joining) && link != null)
-            link.Send (PhotonLink.Op ("leave"));
+        if (room != null || joining)
+            Send (PhotonLink.Op ("leave"));
         room = null;
         others.Clear ();
         joining = false;
-        if (!offline)
-            player.ID = -1;
+        player.ID = offline ? 1 : -1;
         return true;
     }
 
@@ -128,40 +124,36 @@ public static class PhotonNetwork
 
     static bool Join (string name, RoomOptions options, bool create)
     {
-        if (room != null || joining)
+        if (room != null || joining || !connected)
         {
-            Debug.LogError ("Can't join room " + name + ": already in a room; leave it first");
+            Debug.LogError ("Can't join room " + name + (connected ? ": leave the current room first" : ": not connected"));
             return false;
         }
         if (offline)
         {
-            Room r = new Room (name, options != null ? options.CustomRoomProperties : null);
-            room = r;
+            Room r = room = new Room (name, options != null ? options.CustomRoomProperties : null);
             inbox.Enqueue (() => {
                 if (room == r)
                     JoinedRoom ();
             });
             return true;
         }
-        if (state != ConnectionState.Connected)
-        {
-            Debug.LogError ("Can't join room " + name + ": not connected");
-            return false;
-        }
         joining = true;
-        JObject m = PhotonLink.Op ("join");
-        m ["room"] = name;
-        m ["create"] = create;
-        m ["name"] = player.NickName;
-        m ["props"] = PhotonLink.ToJson (player.CustomProperties);
+        JObject m = new JObject { ["op"] = "join", ["room"] = name, ["create"] = create, ["name"] = player.NickName, ["props"] = PhotonLink.ToJson (player.CustomProperties) };
         if (options != null)
         {
             m ["max"] = (int)options.MaxPlayers;
             m ["visible"] = options.IsVisible;
             m ["roomProps"] = PhotonLink.ToJson (options.CustomRoomProperties ?? new Hashtable ());
         }
-        link.Send (m);
+        Send (m);
         return true;
+    }
+
+    static void Send (JObject m)
+    {
+        if (!offline && link != null)
+            link.Send (m);
     }
 
     static void Close ()
@@ -170,11 +162,7 @@ public static class PhotonNetwork
             link.Close ();
         link = null;
         state = ConnectionState.Disconnected;
-        room = null;
-        others.Clear ();
-        joining = false;
-        masterId = 0;
-        player.ID = offline ? 1 : -1;
+        LeaveRoom ();
         Action ignored;
         while (inbox.TryDequeue (out ignored))
         {
@@ -183,21 +171,14 @@ public static class PhotonNetwork
 
     internal static bool IsMaster (PhotonPlayer p)
     {
-        if (offline)
-            return p.IsLocal;
-        return room != null && p.ID == masterId;
+        return offline ? p.IsLocal : room != null && p.ID == masterId;
     }
 
     /// <summary>Sends a property change of the local player ("player", with its name) or of the room ("room") to the room.</summary>
     internal static void Share (string op, Hashtable changes)
     {
-        if (offline || link == null || !(room != null || (joining && op == "player")))
-            return;
-        JObject m = PhotonLink.Op (op);
-        if (op == "player")
-            m ["name"] = player.NickName;
-        m ["props"] = PhotonLink.ToJson (changes ?? new Hashtable ());
-        link.Send (m);
+        if (room != null || (joining && op == "player"))
+            Send (new JObject { ["op"] = op, ["name"] = player.NickName, ["props"] = PhotonLink.ToJson (changes) });
     }
 
     /// <summary>All runs here at once and on the others through the relay; MasterClient runs here when this is the master.</summary>
@@ -209,14 +190,10 @@ public static class PhotonNetwork
             return;
         }
         bool here = target == PhotonTargets.All || (target == PhotonTargets.MasterClient && isMasterClient);
-        if (!offline && !(target == PhotonTargets.MasterClient && here))
+        if (!(target == PhotonTargets.MasterClient && here))
         {
-            JObject m = PhotonLink.Op ("rpc");
-            m ["target"] = target == PhotonTargets.MasterClient ? "MasterClient" : "Others";
-            m ["view"] = view.viewID;
-            m ["method"] = method;
-            m ["args"] = PhotonLink.ToJson (args);
-            link.Send (m);
+            string to = target == PhotonTargets.MasterClient ? "MasterClient" : "Others";
+            Send (new JObject { ["op"] = "rpc", ["target"] = to, ["view"] = view.viewID, ["method"] = method, ["args"] = PhotonLink.ToJson (args) });
         }
         if (here)
             view.Execute (method, args);
@@ -243,17 +220,13 @@ public static class PhotonNetwork
         if (serializeTimer < SerializeInterval)
             return;
         serializeTimer = 0;
-        if (offline || link == null || room == null || !isMasterClient || others.Count == 0)
+        if (offline || room == null || !isMasterClient || others.Count == 0)
             return;
         foreach (PhotonView v in PhotonView.Active ())
         {
             object[] data = v.Serialize (null);
-            if (data.Length == 0)
-                continue;
-            JObject m = PhotonLink.Op ("ser");
-            m ["view"] = v.viewID;
-            m ["data"] = PhotonLink.ToJson (data);
-            link.Send (m);
+            if (data.Length > 0)
+                Send (new JObject { ["op"] = "ser", ["view"] = v.viewID, ["data"] = PhotonLink.ToJson (data) });
         }
     }
 
@@ -265,9 +238,12 @@ public static class PhotonNetwork
 
     static void Receive (JObject m)
     {
-        PhotonPlayer p;
-        PhotonView view;
-        switch ((string)m ["op"])
+        string op = (string)m ["op"];
+        if (room == null && roomOps.Contains (op))
+            return;
+        PhotonPlayer p = m ["id"] == null ? null : others.FirstOrDefault (o => o.ID == (int)m ["id"]);
+        PhotonView view = m ["view"] == null ? null : PhotonView.Find ((int)m ["view"]);
+        switch (op)
         {
             case "connected":
                 state = ConnectionState.Connected;
@@ -289,7 +265,6 @@ public static class PhotonNetwork
                 room = new Room ((string)m ["room"], (Hashtable)PhotonLink.FromJson (m ["props"]));
                 player.ID = (int)m ["actor"];
                 masterId = (int)m ["master"];
-                others.Clear ();
                 others.AddRange (m ["players"].Select (PhotonPlayer.FromJson));
                 JoinedRoom ();
                 break;
@@ -299,38 +274,29 @@ public static class PhotonNetwork
                 Engine.Broadcast ("OnPhotonJoinFailed");
                 break;
             case "enter":
-                if (room == null)
-                    break;
                 p = PhotonPlayer.FromJson (m ["player"]);
                 others.Add (p);
                 Engine.Broadcast ("OnPhotonPlayerConnected", p);
                 break;
             case "exit":
-                p = others.FirstOrDefault (o => o.ID == (int)m ["id"]);
-                if (room == null)
-                    break;
                 masterId = (int)m ["master"];
                 if (others.Remove (p))
                     Engine.Broadcast ("OnPhotonPlayerDisconnected", p);
                 break;
             case "player":
-                p = others.FirstOrDefault (o => o.ID == (int)m ["id"]);
-                if (room != null && p != null)
+                if (p != null)
                     p.Update (m);
                 break;
             case "room":
-                if (room != null)
-                    room.CustomProperties.Merge ((Hashtable)PhotonLink.FromJson (m ["props"]));
+                room.CustomProperties.Merge ((Hashtable)PhotonLink.FromJson (m ["props"]));
                 break;
             case "rpc":
-                view = room == null ? null : PhotonView.Find ((int)m ["view"]);
                 if (view != null)
                     view.Execute ((string)m ["method"], (object[])PhotonLink.FromJson (m ["args"]));
                 else
                     Debug.Log ("Photon: RPC " + m ["method"] + " for view " + m ["view"] + ", which isn't here");
                 break;
             case "ser":
-                view = room == null ? null : PhotonView.Find ((int)m ["view"]);
                 if (view != null)
                     view.Serialize ((object[])PhotonLink.FromJson (m ["data"]));
                 break;

@@ -57,9 +57,4 @@ public class PhotonPlayer
         if (p ["props"] is JObject)
             CustomProperties.Merge ((Hashtable)PhotonLink.FromJson (p ["props"]));
     }
-
-    public override string ToString ()
-    {
-        return "#" + ID + " '" + nickName + "'";
-    }
 }

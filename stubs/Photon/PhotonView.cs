@@ -49,9 +49,7 @@ public class PhotonView : MonoBehaviour
     {
         if (value == null || type.IsInstanceOfType (value))
             return value;
-        if (type.IsEnum)
-            return Enum.ToObject (type, System.Convert.ToInt32 (value, CultureInfo.InvariantCulture));
-        return System.Convert.ChangeType (value, Nullable.GetUnderlyingType (type) ?? type, CultureInfo.InvariantCulture);
+        return System.Convert.ChangeType (value, type, CultureInfo.InvariantCulture);
     }
 
     /// <summary>Lets every active observing script of the object write to (master) or read from (others) one stream, in order.</summary>

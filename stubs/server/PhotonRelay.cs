@@ -17,7 +17,7 @@ namespace WordGameServer
     /// join {room, create, max, visible, roomProps, name, props} (create: join or create), leave,
     /// player {name, props}, room {props}, rpc {target: Others|MasterClient, view, method, args}, ser {view, data}.
     /// To a client: joined {room, props, actor, master, players: [{id, name, props}]}, joinfail {message},
-    /// enter {player}, exit {id, master}, player {id, name, props}, room {props}, and rpc / ser as sent, with "from".
+    /// enter {player}, exit {id, master}, player {id, name, props}, room {props}, and rpc / ser as sent.
     /// Property changes are merged (a null removes the key) and passed on to the others in the room; the first
     /// player in a room is the master, the longest-staying one after it leaves; an empty room is dropped.
     /// </summary>
@@ -74,7 +74,7 @@ namespace WordGameServer
                     listener.Stop ();
                 listener = null;
                 foreach (Client c in clients)
-                    Close (c);
+                    c.tcp.Close ();
                 clients.Clear ();
                 rooms.Clear ();
             }
@@ -99,7 +99,7 @@ namespace WordGameServer
                 {
                     if (listener != l)
                     {
-                        Close (c);
+                        c.tcp.Close ();
                         return;
                     }
                     clients.Add (c);
@@ -128,7 +128,7 @@ namespace WordGameServer
             {
                 Leave (c);
                 clients.Remove (c);
-                Close (c);
+                c.tcp.Close ();
             }
         }
 
@@ -159,7 +159,6 @@ namespace WordGameServer
                 case "ser":
                     if (r == null)
                         break;
-                    m ["from"] = c.actor;
                     if ((string)m ["target"] == "MasterClient")
                         Send (r.master, m);
                     else
@@ -175,7 +174,7 @@ namespace WordGameServer
             Room r;
             if (!rooms.TryGetValue (name, out r))
             {
-                if (!(bool)m ["create"])
+                if ((bool?)m ["create"] != true)
                 {
                     Send (c, new JObject { ["op"] = "joinfail", ["message"] = "Game does not exist" });
                     return;
@@ -259,18 +258,6 @@ namespace WordGameServer
             catch (Exception)
             {
             }
-        }
-
-        static void Close (Client c)
-        {
-            try
-            {
-                c.tcp.Client.Shutdown (SocketShutdown.Both);
-            }
-            catch (Exception)
-            {
-            }
-            c.tcp.Close ();
         }
     }
 }
