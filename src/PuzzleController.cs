@@ -325,6 +325,9 @@ public class PuzzleController : GridController
     {
         Music.instance.Stop ();
         Sound.instance.Play (Sound.Others.Match);
+        PuzzleUser user = CPlayerPrefs.HasKey ("PUZZLE_LEVEL" + currentPack.id) ? JsonUtility.FromJson<PuzzleUser> (CPlayerPrefs.GetString ("PUZZLE_LEVEL" + currentPack.id)) : new PuzzleUser ();
+        user.wins.Add (currentLevel.word);
+        CPlayerPrefs.SetString ("PUZZLE_LEVEL" + currentPack.id, JsonUtility.ToJson (user));
         StartCoroutine(FinishAnimation(lsFinishedCells));
     }
     /// <summary>
