@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.UI;
 using WordGameServer;
@@ -49,7 +50,14 @@ public abstract class GameTest : IDisposable
             if (!f.IsLiteral && !f.IsInitOnly)
                 f.SetValue (null, f.FieldType.IsValueType ? Activator.CreateInstance (f.FieldType) : null);
         }
-        t.TypeInitializer?.Invoke (null, null);
+        if (t.TypeInitializer == null)
+            return;
+        // Invoking a type initializer through reflection does nothing once it has run, so it is called from IL.
+        DynamicMethod init = new DynamicMethod ("init", null, System.Type.EmptyTypes, t.Module, true);
+        ILGenerator il = init.GetILGenerator ();
+        il.Emit (OpCodes.Call, t.TypeInitializer);
+        il.Emit (OpCodes.Ret);
+        init.Invoke (null, null);
     }
 
     static int FreePort ()
