@@ -28,6 +28,8 @@ public class AddFriendPanel : MonoBehaviour {
     {
 		searchText.text = string.Empty;
 		instructionText.gameObject.SetActive(false);
+		searchButton.SetActive(true);
+		buttons.SetActive(true);
 		foreach (GameObject g in items.Values)
 		{
 			Destroy(g);
@@ -36,9 +38,6 @@ public class AddFriendPanel : MonoBehaviour {
     }
 	public void OnOK()
     {
-		// These stay hidden after a send; only a later OnEnable or search shows them again.
-		searchButton.SetActive(false);
-		buttons.SetActive(false);
 		List<string> ls = new List<string>();
         foreach (string key in items.Keys)
         {
@@ -50,6 +49,9 @@ public class AddFriendPanel : MonoBehaviour {
         }
         if (ls.Count > 0)
         {
+			// These stay hidden after a send; only a later OnEnable or search shows them again.
+			searchButton.SetActive(false);
+			buttons.SetActive(false);
 			StartCoroutine(SendFriendRequest(ls));
         }
         else

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -26,12 +27,17 @@ public static class CUtils
 	/// </summary>
 	public static double GetActionDeltaTime (string action)
 	{
-		return DateTimeOffset.UtcNow.ToUnixTimeSeconds () - double.Parse (PlayerPrefs.GetString ("action_" + action, "0"));
+		return Now () - double.Parse (PlayerPrefs.GetString ("action_" + action, "0"), CultureInfo.InvariantCulture);
 	}
 
 	public static void SetActionTime (string action)
 	{
-		PlayerPrefs.SetString ("action_" + action, DateTimeOffset.UtcNow.ToUnixTimeSeconds ().ToString ());
+		PlayerPrefs.SetString ("action_" + action, Now ().ToString (CultureInfo.InvariantCulture));
+	}
+
+	static double Now ()
+	{
+		return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds () / 1000.0;
 	}
 
 	/// <summary>

@@ -289,6 +289,7 @@ public class MenuOnline : MonoBehaviour
 			}  else if (CurrencyController.GetBalance () != usr.Ruby && usr.Ruby > 0) {
 				yield return ClientUser.UpdateRuby (usr.Ruby);
 			}
+			rubyText.text = CurrencyController.GetBalance ().ToString ();
 			if (loginData.musicBg != null && loginData.musicBg != string.Empty && !isLoadedMusic) {
 				StartCoroutine (LoadMusicOnline (loginData.musicBg));
 			} else {
@@ -445,6 +446,7 @@ public class MenuOnline : MonoBehaviour
 	{
 		Toast.instance.ShowMessage ("You've received " + SHARE_RUBY + " rubies", 1.5f);
 		CurrencyController.CreditBalance (SHARE_RUBY);
+		rubyText.text = CurrencyController.GetBalance ().ToString ();
 		CUtils.SetActionTime ("share_facebook");
 	}
 	
@@ -452,6 +454,7 @@ public class MenuOnline : MonoBehaviour
 	{
 		Toast.instance.ShowMessage ("You've received " + INVITE_RUBY + " rubies", 1.5f);
 		CurrencyController.CreditBalance (INVITE_RUBY);
+		rubyText.text = CurrencyController.GetBalance ().ToString ();
 		OnlineMessageController.Instance.UpdateRuby (CurrencyController.GetBalance ());
 	}
 	void OnDestroy ()

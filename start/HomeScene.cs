@@ -38,7 +38,7 @@ public static class HomeScene
         Ui.Text ("City", add.itemTemplate.transform);
         Ui.Text ("Name", add.itemTemplate.transform);
         Ui.Make<Image> ("Avatar", add.itemTemplate.transform);
-        Ui.Click (add.searchButton, add.OnSearchClick);
+        Ui.Text ("OnSearchClick", Ui.Click (add.searchButton, add.OnSearchClick).transform, "OnSearchClick");
         Ui.Button ("OnOK", add.buttons.transform, add.OnOK);
         Ui.Button ("OnCancel", add.buttons.transform, add.OnCancel);
 
@@ -75,14 +75,19 @@ public static class HomeScene
         Ui.Make<FigetSpinner> ("FigetSpinner", menu.loading.transform);
 
         menu.tabPanels = new GameObject[] {
-            Ui.Node ("blank", home),
+            Ui.Node ("blank", home, false),
             Tab<FriendListFB> (home).gameObject,
             Tab<TopWorldList> (home).gameObject,
             Tab<OnlineList> (home).gameObject
         };
+        // Tab 0 (blank) opens the friends as tab 1 does, so its button stays hidden; the others are labelled.
+        string[] labels = { "", "Friends", "Top players", "Online players" };
         menu.tabButtons = new Button[menu.tabPanels.Length];
-        for (int i = 0; i < menu.tabPanels.Length; i++)
+        for (int i = 0; i < menu.tabPanels.Length; i++) {
             menu.tabButtons [i] = Ui.Button<int> ("Tab" + i, home, menu.TabClick, i);
+            menu.tabButtons [i].GetComponentInChildren<Text> ().text = labels [i];
+        }
+        menu.tabButtons [0].gameObject.SetActive (false);
 
         menu.OnlineButton = Ui.Button ("OnShowOnlineMode", home, menu.OnShowOnlineMode);
         foreach (var action in new UnityEngine.Events.UnityAction[] { menu.ShowChangeStatus, menu.ShowAddFriend, menu.ShowDailyChallenge, menu.OnShareGameClick, menu.OnInviteFriendClick, menu.OnSettingClick })
@@ -113,7 +118,7 @@ public static class HomeScene
         GameObject template = (GameObject)typeof(T).GetField ("itemTemplate").GetValue (tab);
         template.SetActive (false);
         FBFriendItem item = Ui.Add<FBFriendItem> (template);
-        Ui.Click (item.button, item.OnInvite);
+        Ui.Text ("OnInvite", Ui.Click (item.button, item.OnInvite).transform, "OnInvite");
         return tab;
     }
 }

@@ -145,6 +145,14 @@ public static class Host
                 text.Append (" <").Append (((Image)c).sprite.name).Append ('>');
             else if (c is Button && !((Button)c).enabled)
                 text.Append (" (disabled)");
+            else if (c is Spine.Unity.SkeletonAnimation)
+                text.Append (" {").Append (((Spine.Unity.SkeletonAnimation)c).AnimationName).Append ('}');
+            if (c is Graphic && ((Graphic)c).color != Color.white)
+                text.Append (' ').Append (((Graphic)c).color);
+            if (c is Transform && ((Transform)c).rotation.z != 0)
+                text.Append (" rotation=").Append (((Transform)c).rotation);
+            if (c is Image && ((Image)c).fillAmount < 1)
+                text.Append (" fill=").Append (((Image)c).fillAmount.ToString ("0.##", CultureInfo.InvariantCulture));
         }
         text.AppendLine ();
         for (int i = 0; i < go.transform.childCount; i++) {
