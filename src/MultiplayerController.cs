@@ -387,7 +387,7 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 	{
 		if (!IsOfflineMode())
 		{
-			leavePlayer.text = lPlayer.NickName;
+			leavePlayer.text = otherPlayer.playerName.text;
 			panelDisconnect.SetActive(true);
 			isStarted = false;
 
