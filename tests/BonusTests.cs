@@ -1,10 +1,5 @@
 // The bonus games SwapWord, WordCompound and WordMatch, driven with the pointer and the calls a player's drags make.
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,35 +7,6 @@ using Xunit;
 
 public class BonusTests : GameTest
 {
-    HttpListener recorder;
-    volatile string posted;
-
-    public override void Dispose ()
-    {
-        recorder?.Close ();
-        base.Dispose ();
-    }
-
-    /// <summary>Points the game's service at a listener that keeps the first call posted to it and answers "true".</summary>
-    void RecordNextCall ()
-    {
-        TcpListener probe = new TcpListener (IPAddress.Loopback, 0);
-        probe.Start ();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop ();
-        recorder = new HttpListener ();
-        recorder.Prefixes.Add (url);
-        recorder.Start ();
-        Task.Run (() =>
-        {
-            HttpListenerContext call = recorder.GetContext ();
-            posted = call.Request.Url.AbsolutePath + "?" + WebUtility.UrlDecode (new StreamReader (call.Request.InputStream).ReadToEnd ());
-            call.Response.OutputStream.Write (Encoding.UTF8.GetBytes ("true"));
-            call.Response.Close ();
-        });
-        ClientUser.serviceUrl = url + "services/WordGame";
-    }
-
     /// <summary>pointer, call &lt;Scene&gt;Controller.down, pointer, call &lt;Scene&gt;Controller.up, as typed in the console.</summary>
     void Drag (string scene, string down, string up, Vector3 from, Vector3 to)
     {
@@ -168,7 +134,6 @@ public class BonusTests : GameTest
         Assert.Equal ("place0", Tile ("0,0").parent.name);
         Assert.Equal ("0", Tile ("0,0").parent.parent.parent.name);
 
-        RecordNextCall ();
         for (int level = 1; level < 4; level++)
         {
             Drop (level + ",0", level);
@@ -178,8 +143,7 @@ public class BonusTests : GameTest
         Assert.Equal ("BEDBUG", Answer (3));
         Assert.Equal ("Show", Find ("WordCompound/winPanel").GetComponentInChildren<Animator> ().lastTrigger);
         Assert.Equal (20, CurrencyController.GetBalance ());
-        Assert.Equal ("/services/WordGame/SubmitWordCompoundScore", posted.Split ('?') [0]);
-        Assert.Contains ("lsid=101,102,103,104", posted);
+        Assert.Contains (CallsTo ("SubmitWordCompoundScore"), c => c.Contains ("lsid=101,102,103,104"));
         Tap ("WordCompound/winPanel/OnContinueLevel_Click");
         Run (0.1f);
         Assert.Equal ("Home", Engine.SceneName);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using WordGameServer;
@@ -36,17 +35,10 @@ public class DailyChallengeTests : GameTest
         Tap (Dc + "Pan");
     }
 
-    string Post (string name, string fields)
-    {
-        var body = new StringContent ("id=" + ClientUser.deviceid + "&fbid=&" + fields, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
-        using (var http = new HttpClient ())
-            return http.PostAsync (serverUrl + "/services/WordGame/" + name, body).Result.Content.ReadAsStringAsync ().Result;
-    }
-
     void Finish (DateTime day, int count)
     {
         for (int id = 1; id <= count; id++)
-            Post ("SetChallenge", "ruby=0&challid=" + id + "&day=" + day.ToString ("yyyy-MM-dd"));
+            Post ("SetChallenge", ClientUser.deviceid, "ruby=0&challid=" + id + "&day=" + day.ToString ("yyyy-MM-dd"));
     }
 
     static string Rows ()
@@ -89,7 +81,7 @@ public class DailyChallengeTests : GameTest
         Word ("STONE");
         RunUntil (() => TextOf (Dc + "progressText") == "70/80", 5, "the online check");
         Run (0.5f);
-        Assert.Contains ("NEST,STONE\"", Post ("GetChallenge", "day=" + ClientUser.date));
+        Assert.Contains ("NEST,STONE\"", Post ("GetChallenge", ClientUser.deviceid, "day=" + ClientUser.date));
         Run (1);
         Word ("TSONE");
         RunUntil (() => preview.text.color == preview.wrongColor, 5, "the wrong colour");
@@ -116,7 +108,7 @@ public class DailyChallengeTests : GameTest
         }
         Assert.False (Shows (Dc + "taskPanel/ContinueButton"));
         Assert.Equal (0, ((RectTransform)Find (Dc + "taskPanel/HomeButton").transform).anchoredPosition.x);
-        Assert.Contains ("\"count\":5", Post ("MonthChallenge", "Month=" + DateTime.Now.Month + "&Year=" + DateTime.Now.Year));
+        Assert.Contains ("\"count\":5", Post ("MonthChallenge", ClientUser.deviceid, "Month=" + DateTime.Now.Month + "&Year=" + DateTime.Now.Year));
         Tap (Dc + "taskPanel/HomeButton");
         RunUntil (() => Engine.SceneName == "Home", 5, "Home");
         Assert.Empty (Engine.Exceptions);

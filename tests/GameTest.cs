@@ -4,9 +4,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using WordGameServer;
@@ -109,6 +111,22 @@ public abstract class GameTest : IDisposable
         Type ("Home/loginPanel/inputName", name);
         Tap ("Home/loginPanel/OnLoginPanelOK");
         RunUntil (() => ClientUser.user.UserId > 0 && Shows ("Home/FriendListFB"), 30, "the login");
+    }
+
+    /// <summary>A call to the servers' stand-in as another device would make it.</summary>
+    protected string Post (string name, string device, string fields = "", string fbid = "")
+    {
+        using (var client = new HttpClient ()) {
+            var form = new StringContent ("id=" + device + "&fbid=" + fbid + "&" + fields, Encoding.UTF8, "application/x-www-form-urlencoded");
+            return client.PostAsync (serverUrl + "/services/WordGame/" + name, form).Result.Content.ReadAsStringAsync ().Result;
+        }
+    }
+
+    /// <summary>The calls of that name the servers' stand-in has received, as "Name?field=value&amp;...".</summary>
+    protected string[] CallsTo (string name)
+    {
+        lock (server.Calls)
+            return server.Calls.Where (c => c.StartsWith (name + "?")).ToArray ();
     }
 
     protected static GameObject Find (string path)

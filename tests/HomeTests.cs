@@ -1,8 +1,6 @@
 // The Home scene: sign-up and later runs, Facebook with share and invite, status, the tabs, the mailbox, add friend,
 // the loading spinner and the one-time progress repair.
 using System;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,19 +12,10 @@ public class HomeTests : GameTest
     {
     }
 
-    /// <summary>A call to the servers' stand-in from another device.</summary>
-    string Post (string device, string name, string fields = "")
-    {
-        using (var client = new HttpClient ()) {
-            var form = new StringContent ("id=" + device + "&fbid=&" + fields, Encoding.UTF8, "application/x-www-form-urlencoded");
-            return client.PostAsync (serverUrl + "/services/WordGame/" + name, form).Result.Content.ReadAsStringAsync ().Result;
-        }
-    }
-
     /// <summary>Another player, whose device id is its name, logs in; returns its UserId.</summary>
     int Other (string name, string country = "US", string city = "Austin")
     {
-        string login = Post (name, "Login", "nickname=" + name + "&country_code=" + country + "&city=" + city + "&avatar=3");
+        string login = Post ("Login", name, "nickname=" + name + "&country_code=" + country + "&city=" + city + "&avatar=3");
         return JsonUtility.FromJson<LoginData> (login).usr.UserId;
     }
 
@@ -103,7 +92,7 @@ public class HomeTests : GameTest
     {
         SignUp ("Bob");
         Other ("Zed");
-        Func<bool> listed = () => Post ("Zed", "GetListInviteable").Contains ("\"Bob\"");
+        Func<bool> listed = () => Post ("GetListInviteable", "Zed").Contains ("\"Bob\"");
         Assert.True (listed ());
         string[] buttons = { "Available", "Busy", "Offline" }, icons = { "avaiableStatus", "friendStatus", "invisibleStatus" };
         for (int i = 0; i < buttons.Length; i++) {
@@ -128,8 +117,8 @@ public class HomeTests : GameTest
     {
         SignUp ("Bob");
         int zed = Other ("Zed");
-        Post ("Zed", "RequestFriends", "friendsId=" + ClientUser.user.UserId);
-        Post (ClientUser.GetDeviceId (), "AnswerFriendRequest", "frid=" + zed + "&isApproved=1");
+        Post ("RequestFriends", "Zed", "friendsId=" + ClientUser.user.UserId);
+        Post ("AnswerFriendRequest", ClientUser.GetDeviceId (), "frid=" + zed + "&isApproved=1");
         foreach (string tab in new[] { "FriendListFB", "OnlineList" }) {
             Tap ("Home/Tab" + (tab == "FriendListFB" ? 1 : 3));
             RunUntil (() => Shows ("Home/" + tab + "/holder/#0"), 10, tab);
@@ -152,7 +141,7 @@ public class HomeTests : GameTest
         SignUp ("Bob");
         foreach (string name in new[] { "Zed", "Kim" }) {
             Other (name);
-            Post (name, "RequestFriends", "friendsId=" + ClientUser.user.UserId);
+            Post ("RequestFriends", name, "friendsId=" + ClientUser.user.UserId);
         }
         Relaunch ();
         Assert.Equal ("3", TextOf ("Home/emailButton"));
@@ -167,8 +156,8 @@ public class HomeTests : GameTest
         RunUntil (() => Toast () == "You have denied Kim!", 10, "the deny");
         Run (0.1f);
         Assert.Equal ((1, "1"), (content.childCount, TextOf ("Home/emailButton")));
-        Assert.Contains ("\"Bob\"", Post ("Zed", "FriendScore"));
-        Assert.DoesNotContain ("\"Bob\"", Post ("Kim", "FriendScore"));
+        Assert.Contains ("\"Bob\"", Post ("FriendScore", "Zed"));
+        Assert.DoesNotContain ("\"Bob\"", Post ("FriendScore", "Kim"));
         Assert.Empty (Engine.Exceptions);
         Tap ("Home/emailPanel/content/#0/PlayClick");
         Run (0.1f);
@@ -180,9 +169,9 @@ public class HomeTests : GameTest
     {
         SignUp ("Bob");
         for (int id = 1; id <= 5; id++)
-            Post (ClientUser.GetDeviceId (), "SetChallenge", "challid=" + id);
+            Post ("SetChallenge", ClientUser.GetDeviceId (), "challid=" + id);
         Other ("Zed");
-        Post ("Zed", "RequestFriends", "friendsId=" + ClientUser.user.UserId);
+        Post ("RequestFriends", "Zed", "friendsId=" + ClientUser.user.UserId);
         Relaunch ();
         Assert.Equal ("1", TextOf ("Home/emailButton"));
         Tap ("Home/emailButton");
@@ -219,8 +208,8 @@ public class HomeTests : GameTest
         Tap ("Home/addFriendPanel/buttons/OnOK");
         RunUntil (() => !Shows ("Home/addFriendPanel"), 10, "the requests");
         Assert.Equal ("You have send friend requests successfully!", Toast ());
-        Assert.Contains ("\"Bob\"", Post ("Zoe", "Login"));
-        Assert.DoesNotContain ("\"Bob\"", Post ("Zed", "Login"));
+        Assert.Contains ("\"Bob\"", Post ("Login", "Zoe"));
+        Assert.DoesNotContain ("\"Bob\"", Post ("Login", "Zed"));
         Assert.Empty (Engine.Exceptions);
     }
 

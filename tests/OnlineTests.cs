@@ -5,21 +5,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class OnlineTests : GameTest
 {
     const string Invite = "DialogController/InviteRequestDialog(Clone)", Invited = "DialogController/InvitePlayDialog(Clone)";
-    static readonly HttpClient http = new HttpClient ();
     readonly List<Peer> peers = new List<Peer> ();
-    HttpListener spy;
 
     public OnlineTests () : base (3)
     {
@@ -28,7 +21,6 @@ public class OnlineTests : GameTest
     public override void Dispose ()
     {
         peers.ForEach (p => p.Dispose ());
-        spy?.Close ();
         base.Dispose ();
     }
 
@@ -49,7 +41,7 @@ public class OnlineTests : GameTest
         Run (2);
         Assert.False (Shows ("Home/loading"));
         // A player asking now is not paired with Ann: she has left the queue.
-        Assert.Contains ("\"RoomType\":0", Post ("PlayOnline", "zoe", ""));
+        Assert.Contains ("\"RoomType\":0", Post ("PlayOnline", "zoe"));
         Assert.Empty (Engine.Exceptions);
     }
 
@@ -156,11 +148,10 @@ public class OnlineTests : GameTest
         RunUntil (() => MultiplayerController.Instance.correctAnswerWords.Count > 0, 30, "the bot's first word");
         Play (MultiplayerController.Instance.correctAnswerWords [0], Tap);
         Assert.True (Shows ("OnlineMode/otherPlayer/existWord"));
-        List<string> calls = Spy ();
         string known = new[] { "ATE", "AND", "SOD" }.First (w => Letters (w) != null && !Words.Contains (w));
         Play (known, Tap);
         RunUntil (() => Score ("myPlayer") == 30, 5, "the known word");
-        RunUntil (() => Calls (calls).Any (c => c.StartsWith ("/services/WordGame/AddWord?") && c.Contains ("&word=" + known + "&type=1")), 5, "AddWord");
+        RunUntil (() => CallsTo ("AddWord").Any (c => c.Contains ("&word=" + known + "&type=1")), 5, "AddWord");
         Play (new string (GameState.onlineLevel.Word.Where (c => !"AEIOU".Contains (c)).Take (3).ToArray ()), Tap);
         Run (2);
         Assert.Equal (30, Score ("myPlayer"));
@@ -194,7 +185,7 @@ public class OnlineTests : GameTest
     [Fact]
     public void AnInviteNeedsTheRubiesAndAnOnlinePlayerKeepsItsBetAndMayBeRefused ()
     {
-        Post ("Login", "bob", "2002", "nickname=Bob");
+        Post ("Login", "bob", "nickname=Bob", "2002");
         SignIn ("1001:Ann");
         string row = OnlineRow ("Bob");
         Tap (row + "/button");
@@ -208,14 +199,14 @@ public class OnlineTests : GameTest
         Run (0.1f);
         Tap (row + "/button");
         Assert.Equal ("10", TextOf (Invite + "/betText"));
-        Post ("CheckStatus", "bob", "2002", "status=2");
+        Post ("CheckStatus", "bob", "status=2", "2002");
         Tap (Invite + "/OnSend");
         RunUntil (() => Shows (Invite + "/validText"), 5, "the answer");
         Assert.Equal ("This player has just offline.", TextOf (Invite + "/validText"));
-        Post ("CheckStatus", "bob", "2002", "status=0");
+        Post ("CheckStatus", "bob", "status=0", "2002");
         Tap (Invite + "/OnSend");
         RunUntil (() => Shows ("OnlineMode/panelWait"), 20, "the room");
-        Post ("SetRequestStatus", "bob", "2002", "result=3");
+        Post ("SetRequestStatus", "bob", "result=3", "2002");
         RunUntil (() => Shows ("DialogController/RequestStatusDialog(Clone)"), 20, "the refusal");
         Assert.Equal ("The player has refused your request!", TextOf ("DialogController/RequestStatusDialog(Clone)/msgText"));
         Tap ("DialogController/RequestStatusDialog(Clone)/CloseClick");
@@ -228,8 +219,8 @@ public class OnlineTests : GameTest
     public void AnInvitationShowsBetAndMessageNeedsMoreRubiesThanTheBetAndCanBeRejected ()
     {
         SignIn ("1001:Ann");
-        Post ("Login", "bob", "2002", "nickname=Bob");
-        Assert.Equal ("true", Post ("SendRequest", "bob", "2002", "toId=1001&msg=Rematch?&bet=10"));
+        Post ("Login", "bob", "nickname=Bob", "2002");
+        Assert.Equal ("true", Post ("SendRequest", "bob", "toId=1001&msg=Rematch?&bet=10", "2002"));
         RunUntil (() => Shows (Invited), 10, "the invitation");
         Assert.Equal ("10", TextOf (Invited + "/betText"));
         Assert.Equal ("Rematch?", TextOf (Invited + "/msgText"));
@@ -238,7 +229,7 @@ public class OnlineTests : GameTest
         Assert.Equal ("You need 10 ruby to accept!", Toast ());
         Tap (Invited + "/OnReject");
         RunUntil (() => !Shows (Invited), 5, "the dialog closing");
-        Assert.Contains ("\"RequestResult\":2", Post ("CheckStatus", "bob", "2002", ""));
+        Assert.Contains ("\"RequestResult\":2", Post ("CheckStatus", "bob", "", "2002"));
         Assert.Equal ("Home", Engine.SceneName);
         Assert.Empty (Engine.Exceptions);
     }
@@ -338,55 +329,12 @@ public class OnlineTests : GameTest
         Engine.Run (seconds, realTime);
     }
 
-    string Post (string name, string device, string fbid, string fields = "")
-    {
-        var form = new StringContent ("id=" + device + "&fbid=" + fbid + "&" + fields, Encoding.UTF8, "application/x-www-form-urlencoded");
-        return http.PostAsync (serverUrl + "/services/WordGame/" + name, form).Result.Content.ReadAsStringAsync ().Result;
-    }
-
     /// <summary>The server's record of the player with that name (as this device asks for the top list).</summary>
     User User (string name)
     {
-        return JsonUtility.FromJson<UserData> (Post ("GetListTopScore", ClientUser.deviceid, ClientUser.fbid)).Users.First (u => u.NickName == name);
+        return JsonUtility.FromJson<UserData> (Post ("GetListTopScore", ClientUser.deviceid, "", ClientUser.fbid)).Users.First (u => u.NickName == name);
     }
 
-    /// <summary>Puts a recorder in front of the servers' stand-in for this process's service calls.</summary>
-    List<string> Spy ()
-    {
-        var calls = new List<string> ();
-        TcpListener probe = new TcpListener (IPAddress.Loopback, 0);
-        probe.Start ();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop ();
-        HttpListener l = spy = new HttpListener ();
-        l.Prefixes.Add (url);
-        l.Start ();
-        new Thread (() => {
-            try {
-                while (true) {
-                    HttpListenerContext c = l.GetContext ();
-                    string body = new StreamReader (c.Request.InputStream).ReadToEnd ();
-                    lock (calls)
-                        calls.Add (c.Request.Url.AbsolutePath + "?" + WebUtility.UrlDecode (body));
-                    var request = new HttpRequestMessage (new HttpMethod (c.Request.HttpMethod), serverUrl + c.Request.Url.PathAndQuery);
-                    if (body.Length > 0)
-                        request.Content = new StringContent (body, Encoding.UTF8, "application/x-www-form-urlencoded");
-                    byte[] answer = http.Send (request).Content.ReadAsByteArrayAsync ().Result;
-                    c.Response.OutputStream.Write (answer, 0, answer.Length);
-                    c.Response.Close ();
-                }
-            } catch (Exception) {
-            }
-        }) { IsBackground = true }.Start ();
-        ClientUser.serviceUrl = url + "services/WordGame";
-        return calls;
-    }
-
-    static List<string> Calls (List<string> calls)
-    {
-        lock (calls)
-            return calls.ToList ();
-    }
 }
 
 /// <summary>Another player: a console process of the start on its own device (data folder), driven through its standard input.</summary>

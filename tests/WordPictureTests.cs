@@ -1,12 +1,8 @@
 // The daily word-picture game, opened from Home's daily game button after login.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -165,9 +161,8 @@ public class WordPictureTests : GameTest
             if (level < 2)
                 Win (Word ());
         }
-        string call = Recorded (() => Win (Word ()));
-        Assert.StartsWith ("/services/WordGame/SubmitWordPicScore?", call);
-        Assert.Contains ("lvid=1", call);
+        Win (Word ());
+        RunUntil (() => CallsTo ("SubmitWordPicScore").Any (c => c.Contains ("lvid=1")), 10, "the score");
         Assert.True (Shows (W + "completedPanel"));
         Run (1.5f);
         string[] sentences = { "Plant seeds", "Snow falls", "Cook dinner" };
@@ -213,29 +208,5 @@ public class WordPictureTests : GameTest
         Tap ("Home/dailyGameButton");
         Run (2);
         Assert.Empty (Clones ("letters").Concat (Clones ("keyboard")));
-    }
-
-    // Points the service calls at a recorder while act runs; returns the first call (path?form).
-    string Recorded (Action act)
-    {
-        TcpListener tcp = new TcpListener (IPAddress.Loopback, 0);
-        tcp.Start ();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop ();
-        HttpListener http = new HttpListener ();
-        http.Prefixes.Add (url + "/");
-        http.Start ();
-        string call = null;
-        http.GetContextAsync ().ContinueWith (t => {
-            call = t.Result.Request.Url.AbsolutePath + "?" + new StreamReader (t.Result.Request.InputStream).ReadToEnd ();
-            t.Result.Response.Close (Encoding.UTF8.GetBytes ("true"), false);
-        });
-        string real = ClientUser.serviceUrl;
-        ClientUser.serviceUrl = url + "/services/WordGame";
-        act ();
-        RunUntil (() => call != null, 10, "the call");
-        ClientUser.serviceUrl = real;
-        http.Close ();
-        return call;
     }
 }

@@ -27,6 +27,9 @@ namespace WordGameServer
         HttpListener listener;
         Thread thread;
 
+        /// <summary>The service calls received, as "Name?field=value&amp;...", oldest first.</summary>
+        public readonly List<string> Calls = new List<string> ();
+
         public GameServer (int httpPort, int photonPort, double botAfterSeconds)
         {
             this.httpPort = httpPort;
@@ -127,6 +130,8 @@ namespace WordGameServer
             }
             else if (path.StartsWith (ServicePath))
             {
+                lock (Calls)
+                    Calls.Add (path.Substring (ServicePath.Length) + "?" + string.Join ("&", f.AllKeys.Select (k => k + "=" + f [k])));
                 text = service.Handle (path.Substring (ServicePath.Length), f);
             }
             else if (path == "/ip2location")
