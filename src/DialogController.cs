@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows one dialog at a time from the prefabs, indexed by DialogType.
+/// Shows one dialog at a time from the prefabs, indexed by DialogType; a dialog belongs to the scene it is shown in.
 /// </summary>
 public class DialogController : MonoBehaviour
 {
@@ -19,7 +19,7 @@ public class DialogController : MonoBehaviour
 		if (current != null && option == DialogShow.REPLACE_CURRENT) {
 			current.Close ();
 		}
-		current = Instantiate (baseDialogs [(int)type], transform);
+		current = Instantiate (baseDialogs [(int)type]);
 		return (T)current;
 	}
 

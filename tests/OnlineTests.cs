@@ -11,7 +11,7 @@ using Xunit;
 
 public class OnlineTests : GameTest
 {
-    const string Invite = "DialogController/InviteRequestDialog(Clone)", Invited = "DialogController/InvitePlayDialog(Clone)";
+    const string Invite = "InviteRequestDialog(Clone)", Invited = "InvitePlayDialog(Clone)";
     readonly List<Peer> peers = new List<Peer> ();
 
     public OnlineTests () : base (3)
@@ -31,8 +31,8 @@ public class OnlineTests : GameTest
         CurrencyController.SetBalance (4);
         Tap ("Home/OnShowOnlineMode");
         Tap ("Home/onlinePanel/OnStartMatchClick");
-        Assert.True (Shows ("DialogController/Shop(Clone)"));
-        Tap ("DialogController/Shop(Clone)/Close");
+        Assert.True (Shows ("Shop(Clone)"));
+        Tap ("Shop(Clone)/Close");
         CurrencyController.SetBalance (5);
         Tap ("Home/onlinePanel/OnStartMatchClick");
         Run (1.5f);
@@ -207,9 +207,9 @@ public class OnlineTests : GameTest
         Tap (Invite + "/OnSend");
         RunUntil (() => Shows ("OnlineMode/panelWait"), 20, "the room");
         Post ("SetRequestStatus", "bob", "result=3", "2002");
-        RunUntil (() => Shows ("DialogController/RequestStatusDialog(Clone)"), 20, "the refusal");
-        Assert.Equal ("The player has refused your request!", TextOf ("DialogController/RequestStatusDialog(Clone)/msgText"));
-        Tap ("DialogController/RequestStatusDialog(Clone)/CloseClick");
+        RunUntil (() => Shows ("RequestStatusDialog(Clone)"), 20, "the refusal");
+        Assert.Equal ("The player has refused your request!", TextOf ("RequestStatusDialog(Clone)/msgText"));
+        Tap ("RequestStatusDialog(Clone)/CloseClick");
         Run (0.5f);
         Assert.Equal ("Home", Engine.SceneName);
         Assert.Empty (Engine.Exceptions);

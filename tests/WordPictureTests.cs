@@ -147,7 +147,7 @@ public class WordPictureTests : GameTest
             Assert.Equal (Math.Min (price / 30, 3), slots.Count (c => c != '_'));
             Assert.Equal (slots, string.Concat (word.Select ((c, i) => slots [i] == '_' ? '_' : c)));
         }
-        Assert.True (Shows ("DialogController/Shop(Clone)"));
+        Assert.True (Shows ("Shop(Clone)"));
     }
 
     [Fact]
