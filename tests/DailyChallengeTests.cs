@@ -176,7 +176,7 @@ public class DailyChallengeTests : GameTest
         Run (0.5f);
         Tap (Cal + "OnPlayClick");
         RunUntil (() => Engine.SceneName == "DailyChallenge", 5, "the challenge");
-        Assert.False (Shows (Cal));
+        Assert.False (Shows (Cal.TrimEnd ('/')));
     }
 
     [Fact]
