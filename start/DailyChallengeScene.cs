@@ -5,17 +5,23 @@ using UnityEngine.UI;
 
 public static class DailyChallengeScene
 {
+    /// <summary>The Pan (tapping it releases the word) and its TextPreview, as the word games have them.</summary>
+    public static void MakePan (Transform t)
+    {
+        Pan pan = Ui.Node ("Pan", t, true, 400, 400).AddComponent<Pan> ();
+        pan.transform.localPosition = new Vector3 (0, -350);
+        pan.textPreview = Ui.Make<TextPreview> ("textPreview", t);
+        pan.textPreview.transform.localPosition = new Vector3 (0, -100);
+        Ui.Click (pan.gameObject, pan.OnPointerUp);
+    }
+
     public static void Build ()
     {
         GameObject root = Ui.Node ("DailyChallenge", null, true, 720, 1280);
         Transform t = root.transform;
 
         // The Pan is made first, so it is awake before the controller's first task loads into it.
-        Pan pan = Ui.Node ("Pan", t, true, 400, 400).AddComponent<Pan> ();
-        pan.transform.localPosition = new Vector3 (0, -350);
-        pan.textPreview = Ui.Make<TextPreview> ("textPreview", t);
-        pan.textPreview.transform.localPosition = new Vector3 (0, -100);
-        Ui.Click (pan.gameObject, pan.OnPointerUp);
+        MakePan (t);
 
         DailyChallengeController c = root.AddComponent<DailyChallengeController> ();
         c.taskPanel = Ui.Node ("taskPanel", t, false);

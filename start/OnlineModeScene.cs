@@ -18,11 +18,7 @@ public static class OnlineModeScene
         c.otherPlayer = Ui.Make<Player> ("otherPlayer", t);
         c.otherPlayer.transform.localPosition = new Vector3 (180, 200);
 
-        Pan pan = Ui.Node ("Pan", t, true, 400, 400).AddComponent<Pan> ();
-        pan.transform.localPosition = new Vector3 (0, -350);
-        pan.textPreview = Ui.Make<TextPreview> ("textPreview", t);
-        pan.textPreview.transform.localPosition = new Vector3 (0, -100);
-        Ui.Click (pan.gameObject, pan.OnPointerUp);
+        DailyChallengeScene.MakePan (t);
 
         c.panelWait = Ui.Node ("panelWait", t);
         c.waitText = Ui.Text ("waitText", c.panelWait.transform);

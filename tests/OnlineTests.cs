@@ -45,8 +45,8 @@ public class OnlineTests : GameTest
         Assert.Empty (Engine.Exceptions);
     }
 
-    [Fact]
-    public void TwoPlayersMeetPlayOneLevelReplayAndTheOneWhoLeavesPaysTheOther ()
+    /// <summary>Bob, a guest in another process, and Ann here both start a match, and they meet.</summary>
+    Peer MatchWithBob ()
     {
         Peer bob = Guest ("Bob");
         SignUp ("Ann");
@@ -54,6 +54,13 @@ public class OnlineTests : GameTest
         bob.Tap ("Home/onlinePanel/OnStartMatchClick");
         StartMatch ();
         RunReal (Playing, "the match");
+        return bob;
+    }
+
+    [Fact]
+    public void TwoPlayersMeetPlayOneLevelReplayAndTheOneWhoLeavesPaysTheOther ()
+    {
+        Peer bob = MatchWithBob ();
         Assert.Equal ("Bob", TextOf ("OnlineMode/otherPlayer/playerName"));
         bob.Until ("show OnlineMode/otherPlayer/playerName", o => o.EndsWith ("\"Ann\""));
         string word = Words [0], points = 10 * word.Length + "";
@@ -82,12 +89,7 @@ public class OnlineTests : GameTest
     [Fact]
     public void AWordTheOtherTookShowsAsExistingAndEqualScoresAreADrawTheMasterSubmits ()
     {
-        Peer bob = Guest ("Bob");
-        SignUp ("Ann");
-        bob.Tap ("OnShowOnlineMode");
-        bob.Tap ("Home/onlinePanel/OnStartMatchClick");
-        StartMatch ();
-        RunReal (Playing, "the match");
+        Peer bob = MatchWithBob ();
         string[] pair = Words.GroupBy (w => w.Length).First (g => g.Count () > 1).ToArray ();
         int points = 10 * pair [0].Length;
         Play (pair [0], bob.Tap);
