@@ -4,7 +4,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop;
 
         public bool isPlaying { get; private set; }
 

@@ -24,7 +24,6 @@ namespace UnityEngine
         static readonly List<Object> destroyQueue = new List<Object> ();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action> ();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo> ();
-        static readonly object ioLock = new object ();
         static bool suspended;
         static string pendingScene;
         internal static int pendingRequests;
@@ -45,12 +44,7 @@ namespace UnityEngine
             scenes [name] = setup;
         }
 
-        public static bool HasScene (string name)
-        {
-            return scenes.ContainsKey (name);
-        }
-
-        /// <summary>The active root objects of the scene and the kept ones, in creation order.</summary>
+        /// <summary>The root objects of the scene and the kept ones, in creation order.</summary>
         public static IEnumerable<GameObject> Roots
         {
             get { return roots.Where (t => !t.gameObject.asset).Select (t => t.gameObject).ToList (); }
