@@ -24,14 +24,6 @@ public static class BonusScenes
         return Ui.Node (name, null, true, 720, 1280).AddComponent<T> ();
     }
 
-    /// <summary>An inactive panel whose child holds the Animator.</summary>
-    static GameObject Panel (string name, Transform parent)
-    {
-        GameObject panel = Ui.Node (name, parent, false);
-        Ui.Make<Animator> ("dialog", panel.transform);
-        return panel;
-    }
-
     public static void BuildSwapWord ()
     {
         LoadPack ();
@@ -72,10 +64,10 @@ public static class BonusScenes
         c.srcItem = Ui.Node ("srcItem", tiles.transform, false);
         Ui.Make<Image> ("picture", Ui.Node ("frame", c.srcItem.transform).transform);
 
-        c.winPanel = Panel ("winPanel", root);
+        c.winPanel = Ui.Panel ("winPanel", root);
         Ui.Button ("OnContinueLevel_Click", c.winPanel.transform, c.OnContinueLevel_Click);
         Ui.Button ("OnHome_Click", c.winPanel.transform, c.OnHome_Click);
-        c.losePanel = Panel ("losePanel", root);
+        c.losePanel = Ui.Panel ("losePanel", root);
         c.losePanel.AddComponent<RewardedButton> ();
         Ui.Button ("OnRetry_Click", c.losePanel.transform, c.OnRetry_Click);
         Ui.Button ("OnHome_Click", c.losePanel.transform, c.OnHome_Click);

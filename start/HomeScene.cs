@@ -64,8 +64,8 @@ public static class HomeScene
 
         menu.dailyGameButton = Ui.Click (Ui.Node ("dailyGameButton", home), menu.OnDailyGameClick).gameObject;
         Ui.Make<Image> ("fill", menu.dailyGameButton.transform);
-        menu.dailyGamePanel = Ui.Node ("dailyGamePanel", home, false);
-        GameObject daily = Ui.Make<Animator> ("dialog", menu.dailyGamePanel.transform).gameObject;
+        menu.dailyGamePanel = Ui.Panel ("dailyGamePanel", home);
+        GameObject daily = menu.dailyGamePanel.transform.GetChild (0).gameObject;
         menu.dailyMessage = Ui.Text ("dailyMessage", daily.transform);
         Ui.Button ("OnCloseDailyPanel", daily.transform, menu.OnCloseDailyPanel);
 

@@ -58,6 +58,14 @@ public static class Ui
         return c;
     }
 
+    /// <summary>An inactive panel whose child 0, "dialog", holds the Animator that shows it.</summary>
+    public static GameObject Panel (string name, Transform parent)
+    {
+        GameObject panel = Node (name, parent, false);
+        Make<Animator> ("dialog", panel.transform);
+        return panel;
+    }
+
     public static Sprite Blank (string name)
     {
         return Sprite.Create (new Texture2D (8, 8) { name = name }, new Rect (0, 0, 8, 8), new Vector2 (0.5f, 0.5f));

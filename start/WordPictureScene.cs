@@ -17,17 +17,20 @@ public static class WordPictureScene
         c.keyBoardItem.transform.parent.localPosition = new Vector3 (0, -400);
         c.hintButton = Ui.Button ("ShowHintWindow", root, c.ShowHintWindow).gameObject;
 
-        Transform hint = Window ("hintWindow", root, out c.hintWindow);
+        c.hintWindow = Ui.Panel ("hintWindow", root);
+        Transform hint = c.hintWindow.transform.GetChild (0);
         c.hintRuby = Ui.Text ("hintRuby", hint);
         Ui.Button ("ShowHint", hint, c.ShowHint);
         Ui.Button ("CloseHint", hint, c.CloseHint);
 
-        Transform win = Window ("winWindow", root, out c.winWindow);
+        c.winWindow = Ui.Panel ("winWindow", root);
+        Transform win = c.winWindow.transform.GetChild (0);
         c.scoreLevel = Ui.Text ("scoreLevel", win);
         c.scoreAll = Ui.Text ("scoreAll", win);
         Ui.Button ("NextLevel", win, c.NextLevel);
 
-        Transform completed = Window ("completedPanel", root, out c.completedPanel);
+        c.completedPanel = Ui.Panel ("completedPanel", root);
+        Transform completed = c.completedPanel.transform.GetChild (0);
         c.sentence = Ui.Text ("sentence", completed);
         c.slideShow = Ui.Make<Image> ("slideShow", completed);
         Ui.Button ("GoHome", completed, c.GoHome);
@@ -44,12 +47,5 @@ public static class WordPictureScene
         Ui.Size (b, 80, 80);
         Ui.Make<TextMeshProUGUI> ("text", b.transform);
         return b.gameObject;
-    }
-
-    /// <summary>An inactive window whose child 0 holds the Animator and the content.</summary>
-    static Transform Window (string name, Transform root, out GameObject window)
-    {
-        window = Ui.Node (name, root, false);
-        return Ui.Make<Animator> ("dialog", window.transform).transform;
     }
 }
