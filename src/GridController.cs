@@ -217,6 +217,7 @@ public abstract class GridController : MonoBehaviour
         currentCell = null;
         targetCell = null;
         currentItem = null;
+        targetItem = null;
 
         // A fresh list is passed for the subclass to fill. FinishGame gets the same list after the
         // animations end.
@@ -330,8 +331,8 @@ public abstract class GridController : MonoBehaviour
         {
             Vector2 mousePos = GetMousePos();
             Vector2 currentPos = GetCellPos(currentCell);
-            // With no target, or with the pointer released within 5 units of the start cell's
-            // centre, both tiles slide back and the matrix is left unchanged.
+            // With no target the pressed tile slides back; with the pointer released within 5 units
+            // of the start cell's centre both tiles do. The matrix is left unchanged.
             if (targetCell == null || Vector2.Distance(currentPos, mousePos) <= 5)
             {
                 Vector2 nextPos = currentPos;
@@ -341,7 +342,8 @@ public abstract class GridController : MonoBehaviour
                     targetItem = items[targetCell.row, targetCell.col];
                 }
                 lsMoving.Add(new object[] { currentItem, currentPos });
-                lsMoving.Add(new object[] { targetItem, nextPos });
+                if (targetCell != null)
+                    lsMoving.Add(new object[] { targetItem, nextPos });
                 currentCell = null;
                 currentItem = null;
                 targetCell = null;

@@ -135,7 +135,7 @@ public class PuzzleTests : GameTest
     }
 
     [Fact]
-    public void BoxedInLettersAndBlanksStayAndADragReleasedHalfwayStillSlides ()
+    public void BoxedInLettersAndBlanksStayADragReleasedHalfwayStillSlidesAndALetGoWithNoBlankSlidesBack ()
     {
         Play ();
         string w = PuzzleController.currentLevel.word;
@@ -149,6 +149,14 @@ public class PuzzleTests : GameTest
         Drag (0, 1, 1, 1, 0.5f);
         Assert.Equal (w [1], Matrix [1, 1]);
         Assert.Equal (' ', Matrix [0, 1]);
+
+        before = (char[,])Matrix.Clone ();
+        Vector3 blankAt = Items [0, 1].position;
+        Drag (1, 1, 1, 0);
+        Assert.Equal (before, Matrix);
+        Assert.Equal (blankAt, Items [0, 1].position);
+        Drag (1, 1, 2, 1);
+        Assert.Equal (w [1], Matrix [2, 1]);
         Assert.Empty (Engine.Exceptions);
     }
 
