@@ -73,7 +73,7 @@ public class OnlineTests : GameTest
         bob.Until ("show OnlineMode/panelFinished/winnerName", o => o.EndsWith ("\"Ann\""));
         Assert.Equal (55, CurrencyController.GetBalance ());
         Assert.Equal ((int.Parse (points), 1, 55), (User ("Ann").Score, User ("Ann").Win, User ("Ann").Ruby));
-        Assert.Equal (45, User ("Bob").Ruby);
+        Assert.Equal ((45, 0, 1), (User ("Bob").Ruby, User ("Bob").Score, User ("Bob").Lose));
 
         Tap ("OnlineMode/panelFinished/Replay");
         bob.Tap ("OnlineMode/panelFinished/Replay");
@@ -87,7 +87,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void AWordTheOtherTookShowsAsExistingAndEqualScoresAreADrawTheMasterSubmits ()
+    public void AWordTheOtherTookShowsAsExistingAndEqualScoresAreADrawTheMasterSubmitsForBoth ()
     {
         Peer bob = MatchWithBob ();
         string[] pair = Words.GroupBy (w => w.Length).First (g => g.Count () > 1).ToArray ();
@@ -103,9 +103,9 @@ public class OnlineTests : GameTest
         Assert.False (Shows ("OnlineMode/panelFinished/winerTitle") || Shows ("OnlineMode/panelFinished/cupObject") || Shows ("OnlineMode/panelFinished/winnerRuby"));
         bob.Until ("show OnlineMode/panelFinished/loserTitleText", o => o.EndsWith ("\"DRAW\""));
         Assert.Equal (45, CurrencyController.GetBalance ());
-        RunReal (() => User ("Ann").Score + User ("Bob").Score >= points, "the submitted draw");
+        RunReal (() => User ("Ann").Score + User ("Bob").Score >= 2 * points, "the submitted draw");
         Run (0.5f, true);
-        Assert.Equal (new[] { 0, points }, new[] { User ("Ann").Score, User ("Bob").Score }.OrderBy (s => s));
+        Assert.Equal ((points, points, 0, 0), (User ("Ann").Score, User ("Bob").Score, User ("Ann").Win + User ("Ann").Lose, User ("Bob").Win + User ("Bob").Lose));
         Assert.Empty (Engine.Exceptions);
     }
 

@@ -99,6 +99,13 @@ namespace WordGameServer
                         if (score > other) me.Win++;
                         if (score < other) me.Lose++;
                         me.Ruby = Int (f, "ruby", me.Ruby);
+                        User rival = FindByKey (Get (f, "otherid"));
+                        if (rival != null && rival != me)
+                        {
+                            rival.Score += other;
+                            if (other > score) rival.Win++;
+                            if (other < score) rival.Lose++;
+                        }
                         return "true";
                     case "UpdateRuby":
                         me.Ruby = Int (f, "ruby", me.Ruby);
@@ -237,7 +244,9 @@ namespace WordGameServer
             me.Status = Int (f, "status", me.Status);
             me.LastPoll = Now;
             var infos = new List<object> ();
-            foreach (string raw in Get (f, "friendids").Split (','))
+            // With no friend ids (the top players' list) every other player is answered.
+            string ids = Get (f, "friendids");
+            foreach (string raw in ids.Length > 0 ? ids.Split (',') : users.Where (u => u != me).Select (u => u.Key))
             {
                 string key = raw.Trim ();
                 if (key.Length == 0) continue;
