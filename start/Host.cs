@@ -1,4 +1,4 @@
-// The console host: runs the engine loop at about 30 frames a second and turns typed commands into taps and calls.
+// The console host: runs the engine loop in real time at about 30 frames a second and turns typed commands into taps and calls.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -32,7 +32,7 @@ public static class Host
                     return;
                 Console.WriteLine (Execute (command));
             } else {
-                Engine.Frame (1 / FrameRate);
+                Engine.RealFrame ();
             }
         }
     }

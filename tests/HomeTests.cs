@@ -67,12 +67,14 @@ public class HomeTests : GameTest
     public void SignedInWithFacebookSharingOnceADayAndInvitingEachGiveFiveRubies ()
     {
         Environment.SetEnvironmentVariable ("FACEBOOK_USER", "1001:Ann");
+        CurrencyController.SetBalance (50);
         Open ("Home");
-        RunUntil (() => ClientUser.user != null && TextOf ("Home/rubyText") == "50", 30, "the Facebook sign-in");
-        Assert.Equal (("Ann", "1001"), (TextOf ("Home/myName"), ClientUser.user.FBId));
-        Assert.False (Shows ("Home/loginPanel"));
+        // A share tapped before the Facebook login ends is made once it ends, and only once.
         Tap ("Home/OnShareGameClick");
-        Assert.Equal ("You've received 5 rubies", Toast ());
+        RunUntil (() => ClientUser.user != null && TextOf ("Home/rubyText") == "55", 30, "the Facebook sign-in and the share");
+        Run (1);
+        Assert.Equal (("Ann", "1001", "55"), (TextOf ("Home/myName"), ClientUser.user.FBId, TextOf ("Home/rubyText")));
+        Assert.False (Shows ("Home/loginPanel"));
         // Share times are real time; MenuOnline's float sum can't tell a share a few milliseconds old from none.
         System.Threading.Thread.Sleep (20);
         Tap ("Home/OnShareGameClick");

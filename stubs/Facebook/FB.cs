@@ -21,13 +21,23 @@ namespace Facebook.Unity
             onInitComplete ();
         }
 
+        // The login ends on a later frame, as the SDK's does after its dialog.
         public static void LogInWithReadPermissions (IEnumerable<string> permissions, FacebookDelegate<IResult> callback)
         {
-            string account = Environment.GetEnvironmentVariable ("FACEBOOK_USER");
-            int colon = string.IsNullOrEmpty (account) ? -1 : account.IndexOf (':');
-            if (colon > 0)
-                AccessToken.CurrentAccessToken = new AccessToken (account.Substring (0, colon), account.Substring (colon + 1));
-            callback (new Result { Cancelled = colon <= 0 });
+            Action end = null;
+            end = () => {
+                Engine.OnFrame -= end;
+                string account = Environment.GetEnvironmentVariable ("FACEBOOK_USER");
+                int colon = string.IsNullOrEmpty (account) ? -1 : account.IndexOf (':');
+                if (colon > 0)
+                    AccessToken.CurrentAccessToken = new AccessToken (account.Substring (0, colon), account.Substring (colon + 1));
+                try {
+                    callback (new Result { Cancelled = colon <= 0 });
+                } catch (Exception e) {
+                    Engine.Report (e);
+                }
+            };
+            Engine.OnFrame += end;
         }
 
         public static void API (string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)

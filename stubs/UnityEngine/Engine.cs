@@ -24,6 +24,8 @@ namespace UnityEngine
         static readonly List<Object> destroyQueue = new List<Object> ();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action> ();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo> ();
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew ();
+        static double lastFrame;
         static bool suspended;
         static string pendingScene;
         internal static int pendingRequests;
@@ -114,6 +116,7 @@ namespace UnityEngine
         {
             if (WaitForRequests)
                 WaitRequests ();
+            lastFrame = clock.Elapsed.TotalSeconds;
             Time.frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
@@ -145,14 +148,23 @@ namespace UnityEngine
                 LoadScene (pendingScene);
         }
 
-        /// <summary>Runs frames for the given game time; real time paces them at the frame rate when asked.</summary>
+        /// <summary>Runs a frame whose step is the real time since the last frame began.</summary>
+        public static void RealFrame ()
+        {
+            Frame ((float)(clock.Elapsed.TotalSeconds - lastFrame));
+        }
+
+        /// <summary>Runs frames for the given game time: fixed steps, or when asked real-time steps paced at the frame rate.</summary>
         public static void Run (float seconds, bool realTime = false, float frameRate = 30)
         {
             float end = Time.time + seconds;
             while (Time.time < end) {
-                Frame (1 / frameRate);
-                if (realTime)
-                    Thread.Sleep ((int)(1000 / frameRate));
+                if (!realTime) {
+                    Frame (1 / frameRate);
+                    continue;
+                }
+                RealFrame ();
+                Thread.Sleep ((int)(1000 / frameRate));
             }
         }
 
