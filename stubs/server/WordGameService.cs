@@ -95,17 +95,11 @@ namespace WordGameServer
                     case "DataOnline": return DataOnline ();
                     case "SubmitScore":
                         int score = Int (f, "score", 0), other = Int (f, "otherScore", 0);
-                        me.Score += score;
-                        if (score > other) me.Win++;
-                        if (score < other) me.Lose++;
+                        Record (me, score, other);
                         me.Ruby = Int (f, "ruby", me.Ruby);
                         User rival = FindByKey (Get (f, "otherid"));
                         if (rival != null && rival != me)
-                        {
-                            rival.Score += other;
-                            if (other > score) rival.Win++;
-                            if (other < score) rival.Lose++;
-                        }
+                            Record (rival, other, score);
                         return "true";
                     case "UpdateRuby":
                         me.Ruby = Int (f, "ruby", me.Ruby);
@@ -178,6 +172,14 @@ namespace WordGameServer
         {
             u.IsOnline = Online (u);
             return u;
+        }
+
+        // A match's result for one of its players.
+        static void Record (User u, int score, int otherScore)
+        {
+            u.Score += score;
+            if (score > otherScore) u.Win++;
+            if (score < otherScore) u.Lose++;
         }
 
         string UserData (IEnumerable<User> list)
