@@ -159,12 +159,12 @@ namespace UnityEngine
         {
             float end = Time.time + seconds;
             while (Time.time < end) {
-                if (!realTime) {
+                if (realTime) {
+                    RealFrame ();
+                    Thread.Sleep ((int)(1000 / frameRate));
+                } else {
                     Frame (1 / frameRate);
-                    continue;
                 }
-                RealFrame ();
-                Thread.Sleep ((int)(1000 / frameRate));
             }
         }
 
