@@ -119,7 +119,7 @@ public class DailyChallengeTests : GameTest
     {
         SignUp ("Ann");
         Tap ("emailButton");
-        server.Stop ();
+        StopServer ();
         Tap ("emailPanel/content/challengeItem(Clone)/PlayClick");
         RunUntil (() => Shows (Dc + "disconnectPanel"), 10, "the disconnect panel");
         var again = new GameServer (new Uri (serverUrl).Port, int.Parse (photonAddress.Split (':') [1]), 2);
@@ -208,7 +208,7 @@ public class DailyChallengeTests : GameTest
         Play ();
         Word ("NOTE");
         Word ("TONE");
-        server.Stop ();
+        StopServer ();
         TextPreview preview = Find (Dc + "textPreview").GetComponent<TextPreview> ();
         Word ("STONE");
         RunUntil (() => preview.text.color == preview.wrongColor, 5, "the wrong colour");

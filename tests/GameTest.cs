@@ -82,6 +82,13 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // A stopping listener answers the requests it holds with an empty 200, so none may be in flight.
+    protected void StopServer ()
+    {
+        Engine.WaitRequests ();
+        server.Stop ();
+    }
+
     protected void Open (string scene)
     {
         Scenes.Open (scene);

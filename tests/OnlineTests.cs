@@ -54,6 +54,7 @@ public class OnlineTests : GameTest
         bob.Tap ("Home/onlinePanel/OnStartMatchClick");
         StartMatch ();
         RunReal (Playing, "the match");
+        bob.Until ("show OnlineMode/otherPlayer/playerName", o => o.EndsWith ("\"Ann\""));
         return bob;
     }
 
@@ -62,7 +63,6 @@ public class OnlineTests : GameTest
     {
         Peer bob = MatchWithBob ();
         Assert.Equal ("Bob", TextOf ("OnlineMode/otherPlayer/playerName"));
-        bob.Until ("show OnlineMode/otherPlayer/playerName", o => o.EndsWith ("\"Ann\""));
         string word = Words [0], points = 10 * word.Length + "";
         Play (word, Tap);
         Assert.Equal (points, TextOf ("OnlineMode/myPlayer/scoreText"));

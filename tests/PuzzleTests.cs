@@ -79,7 +79,7 @@ public class PuzzleTests : GameTest
         RunUntil (() => TextOf ("PuzzleMenu/#1/action") == "PLAY", 30, "the download");
         string[] files = Directory.GetFiles (Path.Combine (dataPath, "puzzles", "pack1"));
         Assert.Equal (new[] { "CAT.png", "DOG.png", "HORSE.png", "SHEEP.png" }, files.Select (Path.GetFileName).OrderBy (f => f));
-        server.Stop ();
+        StopServer ();
         ShowMenu (() => Engine.LoadScene ("PuzzleMenu"));
         Assert.Equal ("Food", TextOf ("PuzzleMenu/#2/name"));
         Assert.Equal ("0/4", TextOf ("PuzzleMenu/#1/level"));
@@ -173,7 +173,7 @@ public class PuzzleTests : GameTest
         Assert.Equal ("4/4", TextOf ("PuzzleMenu/#1/level"));
         Assert.Equal ("4/1", TextOf ("PuzzleMenu/#1/win"));
 
-        server.Stop ();
+        StopServer ();
         Directory.Delete (Path.Combine (dataPath, "puzzles"), true);
         Engine.LoadScene ("PuzzleMenu");
         Run (1);

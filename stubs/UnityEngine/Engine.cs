@@ -168,7 +168,8 @@ namespace UnityEngine
             }
         }
 
-        static void WaitRequests ()
+        /// <summary>Waits, up to 20 s, until no web request is in flight.</summary>
+        public static void WaitRequests ()
         {
             DateTime limit = DateTime.Now.AddSeconds (20);
             while (Volatile.Read (ref pendingRequests) > 0 && DateTime.Now < limit)
