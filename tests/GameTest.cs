@@ -89,6 +89,15 @@ public abstract class GameTest : IDisposable
         server.Stop ();
     }
 
+    /// <summary>The path of a players list's row of that player, once its invite button shows (the row hides it at Start).</summary>
+    protected string RowWithInvite (string list, string name, float seconds)
+    {
+        Transform holder = Find (list + "/holder").transform;
+        int i = Enumerable.Range (0, holder.childCount).First (k => TextOf (list + "/holder/#" + k + "/Name") == name);
+        RunUntil (() => Shows (list + "/holder/#" + i + "/button"), seconds, name + "'s invite button");
+        return list + "/holder/#" + i;
+    }
+
     protected void Open (string scene)
     {
         Scenes.Open (scene);

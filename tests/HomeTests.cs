@@ -1,7 +1,6 @@
 // The Home scene: sign-up and later runs, Facebook with share and invite, status, the tabs, the mailbox, add friend,
 // the loading spinner and the one-time progress repair.
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -135,8 +134,7 @@ public class HomeTests : GameTest
         RunUntil (() => Shows ("Home/TopWorldList/holder/#0/Country") && Find ("Home/TopWorldList/holder/#0/Country").GetComponent<Image> ().sprite != null, 10, "the top players");
         Assert.Equal (("Mai Tran", "2250", "VN.png"), (TextOf ("Home/TopWorldList/holder/#0/Name"), TextOf ("Home/TopWorldList/holder/#0/Score"), SpriteOf ("Home/TopWorldList/holder/#0/Country")));
         Assert.False (Shows ("Home/TopWorldList/holder/#0/button"));
-        int zedRow = Enumerable.Range (0, Find ("Home/TopWorldList/holder").transform.childCount).First (i => TextOf ("Home/TopWorldList/holder/#" + i + "/Name") == "Zed");
-        RunUntil (() => Shows ("Home/TopWorldList/holder/#" + zedRow + "/button"), 10, "the invite button of Zed, online");
+        RowWithInvite ("Home/TopWorldList", "Zed", 10);
         Assert.Empty (Engine.Exceptions);
     }
 

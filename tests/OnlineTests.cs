@@ -261,16 +261,13 @@ public class OnlineTests : GameTest
         RunUntil (() => ClientUser.user != null && Shows ("Home/FriendListFB"), 30, "the Facebook sign-in");
     }
 
-    /// <summary>The online players tab's row of that player, once its invite button shows (the row hides it at Start).</summary>
+    /// <summary>The online players tab's row of that player, once its invite button shows.</summary>
     string OnlineRow (string name)
     {
         Tap ("Home/Tab3");
-        Transform holder = null;
-        RunUntil (() => (holder = Find ("Home/OnlineList/holder").transform).childCount > 0, 20, "the online players");
+        RunUntil (() => Find ("Home/OnlineList/holder").transform.childCount > 0, 20, "the online players");
         Run (0.1f);
-        int i = Enumerable.Range (0, holder.childCount).First (k => holder.GetChild (k).GetComponent<FBFriendItem> ().Name.text == name);
-        RunUntil (() => Shows ("Home/OnlineList/holder/#" + i + "/button"), 20, name + "'s invite button");
-        return "Home/OnlineList/holder/#" + i;
+        return RowWithInvite ("Home/OnlineList", name, 20);
     }
 
     static void StartMatch ()
