@@ -140,6 +140,7 @@ public class WordPictureController : MonoBehaviour {
             Destroy(g);
         }
 		hintCount = 0;
+		hintButton.SetActive(true);
 		listKeyBoards.Clear();
         listItems.Clear();
         listLetters.Clear();
@@ -219,15 +220,17 @@ public class WordPictureController : MonoBehaviour {
 			yield return www;
 			if (www.error == null || www.error.Length == 0)
 			{
-				Rect rect = new Rect(0, 0, www.texture.width, www.texture.height);
+				Texture2D texture = www.texture;
+				Rect rect = new Rect(0, 0, texture.width, texture.height);
 				GameObject item = Instantiate(sourceItem, sourceItem.transform.parent);
 				item.SetActive(true);
 				listItems.Add(item);
-				Sprite sprite = Sprite.Create(www.texture, rect, new Vector2(0.5f, 0.5f));
+				Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
 				// Sprites pile up across levels and later feed the slide show.
 				sprites.Add(sprite);
 				item.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = sprite;
 			}
+			www.Dispose();
         }
 
 		for (int i = 0; i < buffer.Length; i++)

@@ -198,6 +198,9 @@ public class WordPictureTests : GameTest
         Assert.True (Shows (W + "winWindow"));
         Assert.False (Shows (W + "ShowHintWindow"));
         Assert.Equal (1000 - 30 - 15 * word.Length * (word.Length + 1), CurrencyController.GetBalance ());
+        Tap (W + "winWindow/dialog/NextLevel");
+        WaitLevel ();
+        Assert.True (Shows (W + "ShowHintWindow"));
     }
 
     [Fact]

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds (15) };
         readonly string url;
@@ -74,6 +74,12 @@ namespace UnityEngine
                 t.name = FileName ();
                 return t;
             }
+        }
+
+        /// <summary>Lets go of the response.</summary>
+        public void Dispose ()
+        {
+            data = new byte[0];
         }
 
         public AudioClip GetAudioClip ()
