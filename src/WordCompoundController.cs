@@ -15,8 +15,7 @@ public class WordCompoundController : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        // The pack is read once here; LoadNewGame relies on LoadLevel rereading the fields it
-        // needs from this reference, so a reloaded GameState.bonusPack is not picked up by it.
+        // The pack is read here, and again by LoadNewGame when a new one arrives.
         pack = GameState.bonusPack;
         destItem.SetActive(false);
         srcItem.SetActive(false);
@@ -138,15 +137,16 @@ public class WordCompoundController : MonoBehaviour {
             Sound.instance.Play(Sound.Others.ItemAppear);
             WWW www = ClientUser.GetCompoundContent(pack.levels[a].images[b]);
             yield return www;
+            // Every tile is named "level,image", whether its image loads or not; the comma parsing
+            // elsewhere depends on that format.
+            srcItems[i].name = a + "," + b;
             if (www.error == null || www.error.Length == 0)
             {
-                Rect rect = new Rect(0, 0, www.texture.width, www.texture.height);
-                // A tile is only named "level,image" when its image loads; a tile whose download
-                // fails keeps its default name, and the comma parsing elsewhere depends on that
-                // format.
-                srcItems[i].name = a + "," + b;
-                srcItems[i].transform.GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, rect, new Vector2(0.5f,0.5f));
+                Texture2D texture = www.texture;
+                Rect rect = new Rect(0, 0, texture.width, texture.height);
+                srcItems[i].transform.GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(texture, rect, new Vector2(0.5f,0.5f));
             }
+            www.Dispose();
         }
 
         (srcItem.transform.parent.GetComponent<ContentSizeFitter>()).enabled = false;
@@ -221,6 +221,7 @@ public class WordCompoundController : MonoBehaviour {
 
     public void MousePointerDown()
     {
+        if (gameStatus != GameStatus.Playing) return;
         RectTransform rect = GetMouseOverObject(true);
         // Tiles already in a correct pair cannot be picked up again.
         if (rect != null && !lsCorrect.Contains(rect.gameObject.name))
@@ -424,7 +425,10 @@ public class WordCompoundController : MonoBehaviour {
         // A new pack is fetched, and the level reloads only when one arrives.
         yield return ClientUser.LoadBonusLevel(true);
         if (GameState.bonusPack != null)
+        {
+            pack = GameState.bonusPack;
             LoadLevel();
+        }
     }
 
     public void OnRetry_Click()
@@ -506,8 +510,8 @@ public class WordCompoundController : MonoBehaviour {
             if (currentItem != null) MousePointerUp();
             progressTime.text = "0";
             progressEnd.gameObject.SetActive(true);
-            // Reached only while Playing, and FinishedGame leaves that state, so this runs once.
-            FinishedGame();
+            // The drop above may already have won and left Playing; FinishedGame runs once.
+            if (gameStatus == GameStatus.Playing) FinishedGame();
         }
     }
 

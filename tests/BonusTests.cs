@@ -182,6 +182,10 @@ public class BonusTests : GameTest
         RunUntil (() => Shows ("WordCompound/losePanel"), 5, "the loss");
         Assert.Equal ("0", TextOf ("WordCompound/progressTime"));
         Assert.Equal ("Show", Find ("WordCompound/losePanel").GetComponentInChildren<Animator> ().lastTrigger);
+        // After the loss the tiles no longer move.
+        Drop ("0,0", 0);
+        Drop ("0,1", 0);
+        Assert.Null (Answer (0));
         Tap ("WordCompound/losePanel/OnHome_Click");
         Run (0.1f);
         Assert.Equal ("Home", Engine.SceneName);
@@ -193,6 +197,7 @@ public class BonusTests : GameTest
         Engine.Run (240, false, 4);
         RunUntil (() => Shows ("WordCompound/losePanel"), 5, "the loss");
         BonusPack lost = GameState.bonusPack;
+        lost.levels [2].words [0] = "LOST";
         Tap ("WordCompound/losePanel/OnRetry_Click");
         Run (0.1f);
         Assert.False (Shows ("WordCompound/losePanel"));
@@ -204,6 +209,32 @@ public class BonusTests : GameTest
         Run (1);
         Assert.Equal ("TEAPOT", Answer (2));
         Assert.Equal (0, CurrencyController.GetBalance ());
+        // The last tile, held over its slot when the time runs out, is dropped there, and the win pays once.
+        foreach (string tile in new[] { "0,0", "0,1", "1,0", "1,1", "3,0" })
+            Drop (tile, tile [0] - '0');
+        Input.mousePosition = Tile ("3,1").position;
+        Assert.Equal ("ok", Host.Execute ("call WordCompound WordCompoundController.MousePointerDown"));
+        Input.mousePosition = Find ("WordCompound/container/slots/3").transform.position;
+        Engine.Run (240, false, 4);
+        RunUntil (() => Shows ("WordCompound/winPanel"), 5, "the win");
+        Assert.Equal (20, CurrencyController.GetBalance ());
+        Assert.Empty (Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WordCompoundTilesWhosePicturesFailStillPairByTheirLevels ()
+    {
+        Open ("WordCompound");
+        Tap ("WordCompound/howToPlay/OnCloseHowToPlay");
+        Transform tiles = Find ("WordCompound/container/tiles").transform;
+        RunUntil (() => tiles.GetComponentsInChildren<Image> ().Count (i => i.sprite != null) == 2, 5, "two tiles");
+        StopServer ();
+        Run (1);
+        Transform[] failed = tiles.GetComponentsInChildren<Image> ().Where (i => i.name == "picture" && i.sprite == null).Select (i => i.transform.parent.parent).ToArray ();
+        Drag ("WordCompound", "MousePointerDown", "MousePointerUp", failed [0].position, Find ("WordCompound/container/slots/0").transform.position);
+        Drag ("WordCompound", "MousePointerDown", "MousePointerUp", failed [1].position, Find ("WordCompound/container/slots/0").transform.position);
+        Run (1);
+        Assert.Equal (failed [0].name [0] == failed [1].name [0], Answer (0) != null);
         Assert.Empty (Engine.Exceptions);
     }
 
