@@ -341,6 +341,8 @@ public abstract class GridController : MonoBehaviour
                     nextPos = GetCellPos(targetCell);
                     targetItem = items[targetCell.row, targetCell.col];
                 }
+                currentPos.y -= wordOffset;
+                nextPos.y -= wordOffset;
                 lsMoving.Add(new object[] { currentItem, currentPos });
                 if (targetCell != null)
                     lsMoving.Add(new object[] { targetItem, nextPos });
@@ -381,7 +383,7 @@ public abstract class GridController : MonoBehaviour
                     // before the new one is dragged.
                     if (targetItem != null)
                     {
-                        targetItem.anchoredPosition = GetCellPos(targetCell);
+                        targetItem.anchoredPosition = GetCellPos(targetCell) - new Vector2(0, wordOffset);
                     }
                 }
             }

@@ -46,24 +46,27 @@ public class PuzzleController : GridController
         if (CPlayerPrefs.HasKey ("PUZZLE_LEVEL" + currentPack.id.ToString ()))
             user = JsonUtility.FromJson<PuzzleUser> (CPlayerPrefs.GetString ("PUZZLE_LEVEL" + currentPack.id.ToString ()));
         // Drops already-won words from the shared pack list; the index steps back after each
-        // removal so the next entry is not skipped.
+        // removal so the next entry is not skipped. With every word won, the whole pack plays again.
+        System.Collections.Generic.List<PuzzleLevel> all = new System.Collections.Generic.List<PuzzleLevel> (currentPack.words);
         for (int i=0; i<currentPack.words.Count; i++){
             if (user.wins.Contains (currentPack.words [i].word)) {
                 currentPack.words.RemoveAt (i);
                 i--;
             }
         }
-        // With every word won the list is empty, Range(0, 0) returns 0, and indexing it throws.
+        if (currentPack.words.Count == 0)
+            currentPack.words.AddRange (all);
         int rd = UnityEngine.Random.Range (0, currentPack.words.Count);
         currentLevel = currentPack.words [rd];
         // Spaces become '-' so the answer can be split into words and the separator is treated as
         // a non-letter during layout.
         currentLevel.word = currentLevel.word.Trim ().Replace (" ", "-").ToUpper ();
         words = currentLevel.word.Split ('-');
-        // Width is one more than the answer length, capped at 6; "CAT" gives 4 columns and 6 rows,
-        // and any long answer gives 6 by 8.
+        // Width is one more than the answer length, capped at 6, and there are two more rows, or
+        // as many as the longest word has letters: "CAT" gives 4 columns and 6 rows, any long
+        // answer 6 by 8, and a nine-letter word 6 by 9, so each word fits down a column.
         COLS = Mathf.Min (6, currentLevel.word.Length + 1);
-        ROWS = COLS + 2;
+        ROWS = Mathf.Max (COLS + 2, System.Linq.Enumerable.Max (words, w => w.Length));
         StartCoroutine (ShowPicture ());
     }
 
@@ -326,7 +329,8 @@ public class PuzzleController : GridController
         Music.instance.Stop ();
         Sound.instance.Play (Sound.Others.Match);
         PuzzleUser user = CPlayerPrefs.HasKey ("PUZZLE_LEVEL" + currentPack.id) ? JsonUtility.FromJson<PuzzleUser> (CPlayerPrefs.GetString ("PUZZLE_LEVEL" + currentPack.id)) : new PuzzleUser ();
-        user.wins.Add (currentLevel.word);
+        if (!user.wins.Contains (currentLevel.word))
+            user.wins.Add (currentLevel.word);
         CPlayerPrefs.SetString ("PUZZLE_LEVEL" + currentPack.id, JsonUtility.ToJson (user));
         StartCoroutine(FinishAnimation(lsFinishedCells));
     }

@@ -151,12 +151,38 @@ public class PuzzleTests : GameTest
         Assert.Equal (' ', Matrix [0, 1]);
 
         before = (char[,])Matrix.Clone ();
-        Vector3 blankAt = Items [0, 1].position;
+        Vector3 blankAt = Items [0, 1].position, tileAt = Items [1, 1].position;
         Drag (1, 1, 1, 0);
         Assert.Equal (before, Matrix);
         Assert.Equal (blankAt, Items [0, 1].position);
-        Drag (1, 1, 2, 1);
+        Assert.Equal (tileAt, Items [1, 1].position);
+        // Dragged toward one blank and then the other, the first is put back where it stood.
+        Input.mousePosition = tileAt;
+        Puzzle.PointerDown ();
+        foreach (Vector3 to in new[] { blankAt, Items [2, 1].position }) {
+            Input.mousePosition = Vector3.Lerp (tileAt, to, 0.5f);
+            Engine.Frame (1 / 30f);
+        }
+        Puzzle.PointerUp ();
+        Engine.Run (1);
         Assert.Equal (w [1], Matrix [2, 1]);
+        Assert.Equal (blankAt, Items [0, 1].position);
+        Assert.Empty (Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ANineLetterWordGetsARowPerLetterAndSpelledDownAColumnWins ()
+    {
+        const string word = "BUTTERFLY";
+        Directory.CreateDirectory (Path.Combine (dataPath, "puzzles", "pack9"));
+        File.WriteAllBytes (Path.Combine (dataPath, "puzzles", "pack9", word + ".png"), new byte[0]);
+        PuzzleController.currentPack = JsonUtility.FromJson<PuzzlePack> ("{\"id\":9,\"words\":[{\"word\":\"" + word + "\",\"time\":60}]}");
+        Open ("WordPuzzle");
+        RunUntil (() => Field<GameStatus> ("gameStatus") == GameStatus.Playing, 30, "the grid");
+        Assert.Equal (9, Matrix.GetLength (0));
+        Arrange (word.Select ((ch, i) => i < 8 ? (i, 0, ch) : (8, 1, ch)).Append ((8, 0, ' ')).ToArray ());
+        Drag (8, 1, 8, 0);
+        RunUntil (() => PlayerPrefs.GetString ("PUZZLE_LEVEL9").Contains (word), 10, "the win");
         Assert.Empty (Engine.Exceptions);
     }
 
@@ -172,6 +198,12 @@ public class PuzzleTests : GameTest
         ShowMenu (() => Engine.LoadScene ("PuzzleMenu"));
         Assert.Equal ("4/4", TextOf ("PuzzleMenu/#1/level"));
         Assert.Equal ("4/1", TextOf ("PuzzleMenu/#1/win"));
+        // With every word won, the pack plays again, and a word won again counts once.
+        Tap ("PuzzleMenu/#1/action");
+        RunUntil (() => Engine.SceneName == "WordPuzzle" && Field<GameStatus> ("gameStatus") == GameStatus.Playing, 30, "a won word's grid");
+        SpellInTopRow (PuzzleController.currentLevel.word);
+        ShowMenu (() => Engine.LoadScene ("PuzzleMenu"));
+        Assert.Equal ("4/4", TextOf ("PuzzleMenu/#1/level"));
 
         StopServer ();
         Directory.Delete (Path.Combine (dataPath, "puzzles"), true);
