@@ -314,7 +314,8 @@ public class DailyChallengeController : MonoBehaviour
 
         if (ww.error == null || ww.error.Length == 0)
         {
-            if (ClientUser.IsValidTranslate(ww.text, word))
+            // The task may have ended, or the word been taken, while the check was on its way.
+            if (step != 2 && !lsSelectedWord.Contains(word) && ClientUser.IsValidTranslate(ww.text, word))
             {
                 AddAnswer(word);
                 Sound.instance.Play(Sound.Others.Match);

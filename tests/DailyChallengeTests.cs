@@ -78,6 +78,8 @@ public class DailyChallengeTests : GameTest
         Word ("NOTE");
         Assert.Equal (preview.existColor, preview.text.color);
         Run (1);
+        // Sent twice before the online check answers, the word counts once.
+        Word ("STONE");
         Word ("STONE");
         RunUntil (() => TextOf (Dc + "progressText") == "70/80", 5, "the online check");
         Run (0.5f);
