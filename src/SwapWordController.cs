@@ -83,8 +83,8 @@ public class SwapWordController : GridController
     }
 
     /// <summary>
-    /// Counts each row once for every word it matches, so duplicate words in a level can make a row
-    /// count more than once.
+    /// Counts each row once when it matches any of the words, so duplicate words in a level don't
+    /// make a row count more than once.
     /// </summary>
     protected override bool CheckFinishedGame(System.Collections.Generic.List<GridCell> lsFinishedCells)
     {
@@ -105,7 +105,10 @@ public class SwapWordController : GridController
                     }
                 }
                 if (pass)
+                {
                     count++;
+                    break;
+                }
             }
         }
         // Needs a match count equal to the row count: every row spells one of the level's words.

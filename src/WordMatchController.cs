@@ -50,8 +50,10 @@ public class WordMatchController : MonoBehaviour {
             yield return www;
             if  ((www.error == null || www.error.Length == 0))
             {
-                pictures[i].sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                Texture2D texture = www.texture;
+                pictures[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
+            www.Dispose();
           
         }
     }
@@ -144,7 +146,7 @@ public class WordMatchController : MonoBehaviour {
         // Pointer-downs that don't land on a UI object are ignored.
         if(EventSystem.current.IsPointerOverGameObject())
         {
-            if (currentLine != null) Destroy(currentLine);
+            if (currentLine != null) { Destroy(currentLine.gameObject); currentLine = null; }
             RectTransform rect = GetMouseOverObject();
             if (rect != null)
             {
@@ -160,7 +162,7 @@ public class WordMatchController : MonoBehaviour {
         if (currentLine != null)
         {
             RectTransform rect = GetMouseOverObject();
-            if (rect != null && CanConnect(rect.name))
+            if (rect != null && rect.name != sourceName && CanConnect(rect.name))
             {
                 UpdateLine(currentLine, GetPointPostion(rect));
                 lines.Add(currentLine.gameObject);
