@@ -67,9 +67,13 @@ public class PhotonController : Photon.MonoBehaviour
         currentRoomId = roomId;
         action = WaitAction.FakeRoom;
         // Offline mode lets a room be created locally without a connection. This flag has to be
-        // set before the room is made.
+        // set before the room is made. Turning it on calls OnConnectedToMaster, which makes the
+        // room; when it is on already, the room is made here.
+        if (PhotonNetwork.offlineMode)
+        {
+            CreateRoomForFake();
+        }
         PhotonNetwork.offlineMode = true;
-        CreateRoomForFake();
     }
 
     public void CreateOrJoinRandom(string roomId, int bet)

@@ -115,6 +115,7 @@ public class OnlineTests : GameTest
         SignUp ("Ann");
         StartMatch ();
         RunReal (Playing, "the bot");
+        Assert.Single (CallsTo ("DataOnline"));
         string bot = TextOf ("OnlineMode/otherPlayer/playerName");
         Assert.StartsWith ("fk_", Find ("OnlineMode/otherPlayer").GetComponent<Player> ().Id);
         Assert.Equal (45, CurrencyController.GetBalance ());

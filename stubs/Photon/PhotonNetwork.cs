@@ -34,7 +34,7 @@ public static class PhotonNetwork
     /// <summary>The room this client is in; null when in none.</summary>
     public static Room room { get; private set; }
 
-    /// <summary>Rooms are local and RPCs run locally. Switching drops any connection or room.</summary>
+    /// <summary>Rooms are local and RPCs run locally. Switching drops any connection or room; switching on calls OnConnectedToMaster at once, as PUN does.</summary>
     public static bool offlineMode
     {
         get { return offline; }
@@ -45,6 +45,8 @@ public static class PhotonNetwork
             Close ();
             offline = value;
             player.ID = value ? 1 : -1;
+            if (value)
+                Engine.Broadcast ("OnConnectedToMaster");
         }
     }
 
