@@ -89,7 +89,7 @@ public class LoginPanel : MonoBehaviour {
     /// countries is null until GetCountry succeeds.
     /// </summary>
     public void OnCountryClick() {
-        if (countries.Countries.Count>0)
+        if (countries != null && countries.Countries.Count>0)
             countryPanel.SetActive(true);
     }
 

@@ -278,7 +278,7 @@ public class MenuOnline : MonoBehaviour
 			PlayerPrefs.SetInt ("SV_SCORE", usr.Score);
 			if ((loginData.frequest != null && loginData.frequest.Length > 0) || ClientUser.hasChallenge) {
 				emailButton.SetActive (true);
-				emailButton.GetComponentInChildren<Text> ().text = (loginData.frequest.Length + (ClientUser.hasChallenge ? 1 : 0)).ToString ();
+				emailButton.GetComponentInChildren<Text> ().text = ((loginData.frequest != null ? loginData.frequest.Length : 0) + (ClientUser.hasChallenge ? 1 : 0)).ToString ();
 			}
 
 			if (!FB.IsLoggedIn) {
@@ -516,8 +516,8 @@ public class MenuOnline : MonoBehaviour
 	public void OnShowOnlineMode ()
 	{
 		onlineName.text = this.myName.text;
-		onlineScore.text = ClientUser.user.Score.ToString();
-		onlineWin.text = ClientUser.user.Win.ToString () + "/" + (ClientUser.user.Win + ClientUser.user.Lose).ToString ();
+		onlineScore.text = this.scoreText.text;
+		onlineWin.text = this.winText.text;
 		onlineAvatar.sprite = myAvatar.sprite;
 		this.onlinePanel.SetActive(true);
 	}

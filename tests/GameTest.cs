@@ -62,7 +62,7 @@ public abstract class GameTest : IDisposable
         init.Invoke (null, null);
     }
 
-    static int FreePort ()
+    protected static int FreePort ()
     {
         TcpListener l = new TcpListener (IPAddress.Loopback, 0);
         l.Start ();

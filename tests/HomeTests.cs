@@ -1,6 +1,9 @@
 // The Home scene: sign-up and later runs, Facebook with share and invite, status, the tabs, the mailbox, add friend,
 // the loading spinner and the one-time progress repair.
 using System;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,7 +40,11 @@ public class HomeTests : GameTest
     public void AFirstRunSignsUpWithNameAvatarAndCountryAndALaterRunLogsInWithoutThePanel ()
     {
         Open ("Home");
-        RunUntil (() => Shows ("Home/loginPanel") && TextOf ("Home/loginPanel/country") != string.Empty, 30, "the login panel");
+        RunUntil (() => Shows ("Home/loginPanel"), 30, "the login panel");
+        // Before the country list has come, the country button does nothing.
+        Tap ("Home/loginPanel/country");
+        Assert.False (Shows ("Home/loginPanel/countryPanel"));
+        RunUntil (() => TextOf ("Home/loginPanel/country") != string.Empty, 30, "the country list");
         Assert.Equal (10, Find ("Home/loginPanel/countryPanel/countryContent").transform.childCount);
         Assert.Equal ("Viet Nam", TextOf ("Home/loginPanel/country"));
         Assert.Equal ("Hanoi", Find ("Home/loginPanel/cityInput").GetComponent<InputField> ().text);
@@ -86,6 +93,41 @@ public class HomeTests : GameTest
         Assert.Equal ("You've received 5 rubies", Toast ());
         Assert.Equal ((60, "60"), (CurrencyController.GetBalance (), TextOf ("Home/rubyText")));
         Assert.False (Shows ("Home/invitePanel"));
+        Assert.Empty (Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFailedLoginStillOpensOnlineModeAndALoginWithAChallengeButNoRequestListCountsOneMail ()
+    {
+        SignUp ("Bob");
+        PlayerPrefs.SetInt ("SV_SCORE", 120);
+        PlayerPrefs.SetInt ("SV_WIN", 2);
+        PlayerPrefs.SetInt ("SV_LOSE", 1);
+        ClientUser.serviceUrl = serverUrl + "/services/Missing";
+        Engine.Reset ();
+        ClientUser.user = null;
+        Open ("Home");
+        RunUntil (() => Shows ("Home/FriendListFB"), 30, "the failed login");
+        Tap ("Home/OnShowOnlineMode");
+        Assert.Equal (("Bob", "120", "2/3"), (TextOf ("Home/onlinePanel/onlineName"), TextOf ("Home/onlinePanel/onlineScore"), TextOf ("Home/onlinePanel/onlineWin")));
+        // A service whose Login reports a challenge and no friend request list, and which fails every other call.
+        var fake = new HttpListener ();
+        string url = "http://127.0.0.1:" + FreePort ();
+        fake.Prefixes.Add (url + "/");
+        fake.Start ();
+        Task.Run (async () => {
+            while (true) {
+                HttpListenerContext c = await fake.GetContextAsync ();
+                c.Response.StatusCode = c.Request.Url.AbsolutePath == "/Login" ? 200 : 404;
+                c.Response.Close (Encoding.UTF8.GetBytes ("{\"usr\":{\"NickName\":\"Bob\",\"Avatar\":\"2\"},\"haschall\":true}"), false);
+            }
+        });
+        ClientUser.serviceUrl = url;
+        Engine.Reset ();
+        Open ("Home");
+        RunUntil (() => Shows ("Home/FriendListFB"), 30, "the login");
+        fake.Close ();
+        Assert.Equal ("1", TextOf ("Home/emailButton"));
         Assert.Empty (Engine.Exceptions);
     }
 
