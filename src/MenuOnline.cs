@@ -323,9 +323,11 @@ public class MenuOnline : MonoBehaviour
 	{
 		WWW www = new WWW (ClientUser.GetContentUrl ("musics/" + music));
 		yield return www;
-		Music.instance.musicClips[1] = www.GetAudioClip ();
+		if (www.error == null || www.error.Length == 0) {
+			Music.instance.musicClips[1] = www.GetAudioClip ();
+			isLoadedMusic = true;
+		}
 		Music.instance.Play (Music.Type.Menu);
-		isLoadedMusic = true;
 	}
 
 	public void OnDailyGameClick()

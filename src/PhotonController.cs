@@ -191,7 +191,7 @@ public class PhotonController : Photon.MonoBehaviour
     /// <summary>
     /// Fetches level data, then creates or joins a room named currentRoomId with at most two
     /// players. The level data is sent as room properties so both players use the same words.
-    /// Nothing happens if the download fails or the JSON gives null.
+    /// If the download fails or the JSON gives null, no room is made and OnJoinRoomFailed is called.
     /// </summary>
     private IEnumerator LoadLevel()
     {
@@ -237,6 +237,11 @@ public class PhotonController : Photon.MonoBehaviour
                     PhotonNetwork.JoinOrCreateRoom(currentRoomId, roomOpt, null);
                 }
             }
+        }
+        if (www.error != null || GameState.onlineLevel == null)
+        {
+            action = WaitAction.None;
+            OnPhotonJoinFailed();
         }
     }
     
