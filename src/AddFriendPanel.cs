@@ -151,9 +151,8 @@ public class AddFriendPanel : MonoBehaviour {
 						g.SetActive(true);
 					}
                 }
-				// The height counts only this search's results, not rows kept from earlier
-				// searches.
-				content.sizeDelta = new Vector2(content.sizeDelta.x, users.Users.Length * 100);
+				// The height counts every row, those kept from earlier searches too.
+				content.sizeDelta = new Vector2(content.sizeDelta.x, items.Count * 100);
 				instructionText.gameObject.SetActive(users.Users.Length > 0);
 			}
         }

@@ -59,7 +59,7 @@ public class InviteRequestDialog : Dialog {
         validText.gameObject.SetActive(false);
         spinner.SetActive(false);
         foreach (var go in buttons) {
-            go.SetActive(true);
+            go.SetActive(isCompleteConnected);
         }
     }
 

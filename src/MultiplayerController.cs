@@ -235,11 +235,11 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 					{
 						diff /= 3;
 					}
-					if (lsWord.Count >= 18)
+					else if (lsWord.Count >= 18)
 					{
 						diff /= 2;
 					}
-					if (lsWord.Count >= 15)
+					else if (lsWord.Count >= 15)
 					{
 						diff = 2.0f * diff / 3;
 					}

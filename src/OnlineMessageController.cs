@@ -127,7 +127,7 @@ public class OnlineMessageController : MonoBehaviour
         if (img.IsActive())
         {
             img.StartCoroutine(GetImage(id, img, isLarge));
-        }else if (c != null && c.gameObject.activeSelf)
+        }else if (c != null && c.gameObject.activeInHierarchy)
         {
             c.StartCoroutine(GetImage(id, img, isLarge));
         }

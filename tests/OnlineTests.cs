@@ -169,6 +169,8 @@ public class OnlineTests : GameTest
         SignIn ("1001:Ann");
         string row = OnlineRow ("Bob");
         Tap (row + "/button");
+        // The dialog shows its buttons from its next frame on, once Photon is settled.
+        Run (0.1f);
         Tap (Invite + "/OnBetClick");
         Tap (Invite + "/panelBet/Bet10");
         Type (Invite + "/msgText", "Play with me?");
@@ -192,6 +194,7 @@ public class OnlineTests : GameTest
         SignIn ("1001:Ann");
         string row = OnlineRow ("Bob");
         Tap (row + "/button");
+        Run (0.1f);
         Tap (Invite + "/OnBetClick");
         Tap (Invite + "/panelBet/Bet10");
         CurrencyController.SetBalance (8);
@@ -201,6 +204,7 @@ public class OnlineTests : GameTest
         CurrencyController.SetBalance (50);
         Run (0.1f);
         Tap (row + "/button");
+        Run (0.1f);
         Assert.Equal ("10", TextOf (Invite + "/betText"));
         Post ("CheckStatus", "bob", "status=2", "2002");
         Tap (Invite + "/OnSend");
