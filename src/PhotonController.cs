@@ -243,6 +243,7 @@ public class PhotonController : Photon.MonoBehaviour
             action = WaitAction.None;
             OnPhotonJoinFailed();
         }
+        www.Dispose();
     }
     
 }
