@@ -130,6 +130,8 @@ public class OnlineTests : GameTest
         Assert.Equal ("Ann", TextOf ("OnlineMode/panelFinished/winnerName"));
         Assert.Equal (bot, TextOf ("OnlineMode/panelFinished/loserName"));
         Assert.Equal (55, CurrencyController.GetBalance ());
+        // The win's submit is on its way.
+        Engine.WaitRequests ();
         Assert.Equal (1, User ("Ann").Win);
         Tap ("OnlineMode/panelFinished/Replay");
         Assert.Equal ("Waiting for other accept...", TextOf ("OnlineMode/panelWait"));
