@@ -531,7 +531,7 @@ public class MenuOnline : MonoBehaviour
 	
 	public void OnStartMatchClick ()
 	{
-		if (CurrencyController.GetBalance () >= 5) {
+		if (CurrencyController.GetBalance () >= GameState.ONLINE_BET) {
 			isPlayOnlineClick = true;
 			this.allowReconnect = 0;
 			Instance.ShowLoading (true, "Matching your game...", CancelPlayOnline);
@@ -555,7 +555,7 @@ public class MenuOnline : MonoBehaviour
 		{
 			if (allowReconnect <= 0 && allowReconnect > -100) {
 				allowReconnect = -1000;
-				OnlineMessageController.Instance.PlayOnline (5, OnSuccessOnlinePlayCallBack, OnFailedOnlinePlayCallBack);
+				OnlineMessageController.Instance.PlayOnline (GameState.ONLINE_BET, OnSuccessOnlinePlayCallBack, OnFailedOnlinePlayCallBack);
 			} else {
 				allowReconnect -= Time.deltaTime;
 			}

@@ -89,7 +89,7 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 		{
 			OnlineMessageController.Instance.isAllowUpdate = false;
 			this.HideWait();
-			bet = 5;
+			bet = GameState.ONLINE_BET;
 			bot_mind = Random.Range(0.4f, 0.8f);
 
 			otherPlayer.DisplayPlayer(GameState.fakeRoom.User);
