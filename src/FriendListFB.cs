@@ -119,7 +119,6 @@ public class FriendListFB : MonoBehaviour {
             }
 
             var rectHolder = holder.transform as RectTransform;
-            var rectContent = scrollView.transform as RectTransform;
             // Each row is given 120 units of height.
             rectHolder.sizeDelta = new Vector2(rectHolder.sizeDelta.x, users.Users.Length * 120);
             foreach (string key in items.Keys) {

@@ -199,7 +199,7 @@ public class MenuOnline : MonoBehaviour
 		playerName = inputName.text;
 		myName.text = inputName.text;
 		PlayerPrefs.SetString ("PLAYER_NAME", playerName);
-		ExitGames.Client.Photon.Hashtable propCustom = new ExitGames.Client.Photon.Hashtable ();
+		Hashtable propCustom = new Hashtable ();
 		propCustom.Add ("dvid", ClientUser.GetDeviceId ());
 		propCustom.Add ("name", playerName);
 		PhotonNetwork.player.SetCustomProperties (propCustom);
@@ -339,11 +339,10 @@ public class MenuOnline : MonoBehaviour
 		{
 			dailyGame = DateTime.ParseExact(sdailyGame, "MM/dd/yyyy", null);
 		}
-		String currentDate = System.DateTime.Now.ToString("MM/dd/yyyy");
 		if ((sdailyGame == string.Empty || System.DateTime.Now >= dailyGame) && this.hasDailyGame) {
 			CUtils.LoadScene("WordPicture", true);
 		} else {
-			this.dailyMessage.text = this.hasDailyGame == true ? "YOU NEED WAIT FOR TOMOROW TO PLAY!" : "WE ARE SORRY! THE NEW GAME IS LOAING...";
+			this.dailyMessage.text = this.hasDailyGame ? "YOU NEED WAIT FOR TOMOROW TO PLAY!" : "WE ARE SORRY! THE NEW GAME IS LOAING...";
 			this.dailyGamePanel.SetActive(true);
 			this.dailyGamePanel.transform.GetChild(0).GetComponent<Animator>().SetTrigger("Show");
 		}

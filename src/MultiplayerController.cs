@@ -775,7 +775,7 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 					progress.transform.localScale = new Vector3(timeElapsed / (GameState.timeOnline - 0.2f), 1, 1);
 					int minute = Mathf.RoundToInt(GameState.timeOnline - timeElapsed) / 60;
 					int sec = Mathf.RoundToInt(GameState.timeOnline - timeElapsed) - 60 * minute;
-					string seconds = Mathf.RoundToInt(sec).ToString();
+					string seconds = sec.ToString();
 					timerText.text = minute.ToString() + ":" + (seconds.Length == 1 ? "0" : string.Empty) + seconds;
 				}
 				else

@@ -148,12 +148,11 @@ public class OnlineMessageController : MonoBehaviour
         // its old sprite.
         if (www.error == null || www.error.Length == 0)
         {
-            var image = img;
-            if (www.texture != null && image != null && image.gameObject != null)
+            if (www.texture != null && img != null && img.gameObject != null)
             {
                 try
                 {
-                    image.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height),
+                    img.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height),
                         new Vector2(0.0f, 0.0f));
                 }
                 catch

@@ -179,14 +179,14 @@ public class PuzzleController : GridController
         // a childless space object, which the animation relies on.
         for (int i = 0; i < currentLevel.word.Length; i++) {
             if (currentLevel.word [i] >= 'A' && currentLevel.word [i] <= 'Z') {
-                GameObject textWord = (GameObject)Instantiate (answerItem, answerItem.transform.parent);
+                GameObject textWord = Instantiate (answerItem, answerItem.transform.parent);
                 textWord.gameObject.SetActive (true);
                 TextMeshProUGUI textMesh = textWord.GetComponentInChildren<TextMeshProUGUI> ();
                 textMesh.text = currentLevel.word [i].ToString ();
                 lsTextWord.Add (textWord);
                 textMesh.gameObject.SetActive (false);
             } else {
-                GameObject textWord = (GameObject)Instantiate (spaceChar, answerItem.transform.parent);
+                GameObject textWord = Instantiate (spaceChar, answerItem.transform.parent);
                 textWord.gameObject.SetActive (true);
                 lsTextWord.Add (textWord);
             }
@@ -376,7 +376,7 @@ public class PuzzleController : GridController
                 RectTransform tr = (RectTransform)lsTextWord [animIndex].transform;
                 // Stops at 9/10 of the way; the tiles are then hidden and the slot letters shown
                 // in their place.
-                rect.position = Vector3.Lerp (arraypos [i], tr.position, (float)step / 10f);
+                rect.position = Vector3.Lerp (arraypos [i], tr.position, step / 10f);
                 animIndex++;
                 yield return new WaitForEndOfFrame ();
             }

@@ -74,7 +74,7 @@ public class PuzzleMenu : BaseController
         if (packs != null && packs.packs != null) {
             for (int i = 0; i < packs.packs.Count; i++) {
                 PuzzlePack pack = packs.packs [i];
-                GameObject item = (GameObject)Instantiate (levelItem, levelItem.transform.parent);
+                GameObject item = Instantiate (levelItem, levelItem.transform.parent);
                 item.gameObject.SetActive (true);
                 item.transform.Find ("name").GetComponent<Text> ().text = pack.name;
                 if (listDownLoad.Contains (pack.id.ToString ())) {

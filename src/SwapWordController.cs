@@ -181,7 +181,7 @@ public class SwapWordController : GridController
                     {
                         TextMeshProUGUI text = items [j, i].GetComponentInChildren<TextMeshProUGUI>();
                         text.color = k % 2 == 0 ? colorFinish : Color.yellow;
-                        text.gameObject.transform.localScale = Vector3.Lerp (Vector3.one, 1.1f * Vector3.one, (float)k / 6f);
+                        text.gameObject.transform.localScale = Vector3.Lerp (Vector3.one, 1.1f * Vector3.one, k / 6f);
                     }
                 }
                 yield return new WaitForSeconds (0.1f);

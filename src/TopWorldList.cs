@@ -48,10 +48,9 @@ public class TopWorldList : MonoBehaviour
         {
             // Old rows are only removed after a successful reply, so a failed request leaves the
             // list as it was.
-            var enumerator = items.Keys.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (var key in items.Keys)
             {
-                Destroy(items[enumerator.Current].gameObject);
+                Destroy(items[key].gameObject);
             }
             items.Clear();
             
@@ -79,7 +78,6 @@ public class TopWorldList : MonoBehaviour
             }
             
             var content = holder.transform as RectTransform;
-            var view = scrollView.transform as RectTransform;
             // The height counts every user in the reply, including skipped duplicates, at 120 per
             // row.
             content.sizeDelta = new Vector2(content.sizeDelta.x, data.Users.Length * 120);

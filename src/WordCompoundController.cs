@@ -54,7 +54,7 @@ public class WordCompoundController : MonoBehaviour {
         container.gameObject.SetActive(true);
         time = 0;
         totalTime = 0;
-        (srcItem.transform.parent.GetComponent<ContentSizeFitter>()).enabled = true;
+        srcItem.transform.parent.GetComponent<ContentSizeFitter>().enabled = true;
         // Slots are laid out two per row, so 5 levels give 3 rows.
         int rowNumber = Mathf.CeilToInt(pack.levels.Count / 2f);
         ruby = 0;
@@ -144,12 +144,12 @@ public class WordCompoundController : MonoBehaviour {
             {
                 Texture2D texture = www.texture;
                 Rect rect = new Rect(0, 0, texture.width, texture.height);
-                srcItems[i].transform.GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(texture, rect, new Vector2(0.5f,0.5f));
+                srcItems[i].transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = Sprite.Create(texture, rect, new Vector2(0.5f,0.5f));
             }
             www.Dispose();
         }
 
-        (srcItem.transform.parent.GetComponent<ContentSizeFitter>()).enabled = false;
+        srcItem.transform.parent.GetComponent<ContentSizeFitter>().enabled = false;
         // Dragging and the timer only begin once every image request has finished, whether it
         // succeeded or not.
         gameStatus = GameStatus.Playing;
@@ -159,9 +159,7 @@ public class WordCompoundController : MonoBehaviour {
     {
         // Centre of the item in the container's local space, the same space as the converted mouse
         // position.
-        Vector2 pos = RectTransformUtility.CalculateRelativeRectTransformBounds(container, point).center;
-      
-        return pos;
+        return RectTransformUtility.CalculateRelativeRectTransformBounds(container, point).center;
     }
 
     /// <summary>
@@ -287,7 +285,6 @@ public class WordCompoundController : MonoBehaviour {
 
     bool CheckOnItem(string destValue)
     {
-        List<GameObject> lsObject = new List<GameObject>();
         List<string> values = matrix[int.Parse(destValue)];
         bool isOk = true;
         if (values.Count < 2) isOk = false;
@@ -332,7 +329,7 @@ public class WordCompoundController : MonoBehaviour {
         {
             for(int j = 0; j < childs.Length; j++)
             {
-                childs[j].GetComponent<Image>().color = i % 2 == 0 ? Color.yellow : Color.white;
+                childs[j].color = i % 2 == 0 ? Color.yellow : Color.white;
             }
 
             yield return new WaitForSeconds(0.08f);
@@ -416,8 +413,6 @@ public class WordCompoundController : MonoBehaviour {
         dic.Add("lsid", string.Join(",",lsId.ToArray()));
         WWW www = ClientUser.PosService("SubmitWordCompoundScore", dic);
         yield return www;
-
-        string st = www.text;
     }
 
     IEnumerator LoadNewGame()

@@ -91,8 +91,7 @@ public class WordMatchController : MonoBehaviour {
     {
         // Points sit inside a parent, so the parent's offset is added; this is correct only for
         // that one level of nesting.
-        Vector2 pos = point.anchoredPosition + ((RectTransform)point.parent).anchoredPosition;
-        return pos;
+        return point.anchoredPosition + ((RectTransform)point.parent).anchoredPosition;
     }
 
     bool PointInObject(RectTransform rect, Vector2 point)
