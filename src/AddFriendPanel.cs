@@ -65,7 +65,7 @@ public class AddFriendPanel : MonoBehaviour {
 		Dictionary<string, string> dic = new Dictionary<string, string>();
 		// All selected ids go in one comma-separated request.
 		dic.Add("friendsId", string.Join(",", ls.ToArray()));
-		WWW w = ClientUser.PosService("RequestFriends", dic);
+		WWW w = ClientUser.PostService("RequestFriends", dic);
 		yield return w;
         if (w.error == null || w.error.Length == 0)
         {
@@ -117,7 +117,7 @@ public class AddFriendPanel : MonoBehaviour {
     {
 		Dictionary<string, string> dic = new Dictionary<string, string>();
 		dic.Add("text", searchText.text);
-		WWW www = ClientUser.PosService("AddFriendList", dic);
+		WWW www = ClientUser.PostService("AddFriendList", dic);
 		yield return www;
 
 		if (www.error == null || www.error.Length == 0)

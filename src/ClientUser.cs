@@ -47,7 +47,7 @@ public class ClientUser
 		GameState.bonusPack = null;
 		Dictionary<string, string> dic = new Dictionary<string, string>();
 		dic.Add ("newday", newDay ? "1": "0");
-		WWW www = PosService("GetBonusPack", dic);
+		WWW www = PostService("GetBonusPack", dic);
 		yield return www;
 		try {
 			if (www.error == null || www.error.Length == 0) {
@@ -116,7 +116,7 @@ public class ClientUser
 		return GetServiceUrl (serviceUrl, serviceName, values);
 	}
 
-	public static WWW PosService (string serviceName, Dictionary<string, string> values = null)
+	public static WWW PostService (string serviceName, Dictionary<string, string> values = null)
 	{
 		WWWForm url = new WWWForm ();
 		url.AddField ("id", deviceid);
@@ -133,7 +133,7 @@ public class ClientUser
 	{
 		Dictionary<string, string> pars = new Dictionary<string, string>();
 		pars.Add ("ruby", ruby.ToString());
-		return PosService("UpdateRuby", pars);
+		return PostService("UpdateRuby", pars);
 	}
 	
 	public static WWW GetTranslateService (string word)
@@ -183,7 +183,7 @@ public class ClientUser
 		pars.Add ("word", word);
 		pars.Add ("type", type.ToString());
 		pars.Add ("target", target.ToString());
-		WWW www = PosService("AddWord", pars);
+		WWW www = PostService("AddWord", pars);
 		yield return www;
 	}
 }

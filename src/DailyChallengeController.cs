@@ -94,7 +94,7 @@ public class DailyChallengeController : MonoBehaviour
         if(data.challs[currentIndex].IsCompleted)
         dic.Add("challid", data.challs[currentIndex].ChallengeId.ToString());
 
-        WWW w = ClientUser.PosService("SetChallenge", dic);
+        WWW w = ClientUser.PostService("SetChallenge", dic);
         yield return w;
         if (w.error == null || w.error.Length == 0)
         {
@@ -114,7 +114,7 @@ public class DailyChallengeController : MonoBehaviour
         {
             dic.Add("challid", data.challs[currentIndex].ChallengeId.ToString());
         }
-        WWW w = ClientUser.PosService("GetChallenge",dic);
+        WWW w = ClientUser.PostService("GetChallenge",dic);
 
         yield return w;
 
@@ -175,12 +175,12 @@ public class DailyChallengeController : MonoBehaviour
 
         for (int i = fromLen; i <= toLen; i++)
         {
-            GameObject instru = Instantiate(instructionText, wordRegion);
+            GameObject instruction = Instantiate(instructionText, wordRegion);
             // Points per word are (length - 1) × 10; for example, a 4-letter word gives 30.
-            instru.GetComponentInChildren<Text>().text = "Word " + i + " characters:" + ((i - 1) * 10).ToString() + " points";
-            instru.transform.localPosition = Vector3.zero;
-            instru.SetActive(true);
-            listObject.Add(instru);
+            instruction.GetComponentInChildren<Text>().text = "Word " + i + " characters:" + ((i - 1) * 10).ToString() + " points";
+            instruction.transform.localPosition = Vector3.zero;
+            instruction.SetActive(true);
+            listObject.Add(instruction);
 
             LineWord line = Instantiate<LineWord>(MonoUtils.instance.lineWord);
             // Placeholder lines that only show the length; a line can be at most 36 letters.
@@ -308,14 +308,14 @@ public class DailyChallengeController : MonoBehaviour
 
     public IEnumerator CheckAnswerOnline(string word, TextPreview textPreview, bool isExisted)
     {
-        WWW ww = ClientUser.GetTranslateService(word);
+        WWW www = ClientUser.GetTranslateService(word);
 
-        yield return ww;
+        yield return www;
 
-        if (ww.error == null || ww.error.Length == 0)
+        if (www.error == null || www.error.Length == 0)
         {
             // The task may have ended, or the word been taken, while the check was on its way.
-            if (step != 2 && !lsSelectedWord.Contains(word) && ClientUser.IsValidTranslate(ww.text, word))
+            if (step != 2 && !lsSelectedWord.Contains(word) && ClientUser.IsValidTranslate(www.text, word))
             {
                 AddAnswer(word);
                 Sound.instance.Play(Sound.Others.Match);

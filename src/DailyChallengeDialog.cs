@@ -131,7 +131,7 @@ public class DailyChallengeDialog : Dialog {
         var dic = new Dictionary<string, string>();
         dic.Add("Month", date.Month.ToString());
         dic.Add("Year", date.Year.ToString());
-        var www = ClientUser.PosService("MonthChallenge", dic);
+        var www = ClientUser.PostService("MonthChallenge", dic);
         yield return www;
         // Play stays allowed if the request fails or today has no entry.
         isAllowPlay = true;

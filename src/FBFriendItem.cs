@@ -52,9 +52,9 @@ public class FBFriendItem : MonoBehaviour {
             // The row may have been destroyed while the download ran.
             if (Country != null) {
                 Country.color = Color.white;
-                var temp= Sprite.Create(w.texture, new Rect(0, 0, w.texture.width, w.texture.height), new Vector2(0.5f, 0.5f));
-                Flags[code.ToLower()] = temp;
-                Country.sprite = temp;
+                var flag= Sprite.Create(w.texture, new Rect(0, 0, w.texture.width, w.texture.height), new Vector2(0.5f, 0.5f));
+                Flags[code.ToLower()] = flag;
+                Country.sprite = flag;
             }
         }
     }

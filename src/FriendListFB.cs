@@ -64,8 +64,8 @@ public class FriendListFB : MonoBehaviour {
             if (gameObject == null)
                 return;
             lsFbItems.Clear();
-            foreach (InvitableFriend i in result) {
-                lsFbItems.Add(i.id);
+            foreach (InvitableFriend friend in result) {
+                lsFbItems.Add(friend.id);
             }
         }
         // Run on MenuOnline so the request is not tied to this object's coroutines.
@@ -91,7 +91,7 @@ public class FriendListFB : MonoBehaviour {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("fbids", string.Join(",", lsFbItems.ToArray()));
 
-        WWW w = ClientUser.PosService("FriendScore", dic);
+        WWW w = ClientUser.PostService("FriendScore", dic);
         yield return w;
         List<string> lsFriends = new List<string>();
         if (w.error == null || w.error.Trim().Length == 0) {
@@ -101,21 +101,21 @@ public class FriendListFB : MonoBehaviour {
             }
             items.Clear();
 
-            foreach (User i in users.Users) {
+            foreach (User user in users.Users) {
                 string key = string.Empty;
-                if (i.FBId.Length > 0) {
+                if (user.FBId.Length > 0) {
 
-                    key = i.FBId;
+                    key = user.FBId;
                 } else {
-                    key = i.Id;
+                    key = user.Id;
                 }
                 GameObject go = Instantiate(itemTemplate, holder.transform);
                 go.SetActive(true);
                 FBFriendItem script = go.GetComponent<FBFriendItem>();
-                script.SetItem(i);
+                script.SetItem(user);
                 items.Add(key, script);
                 lsFriends.Add(key);
-                script.SetScore(i.Score, i.Win, i.Lose, i.Ruby);
+                script.SetScore(user.Score, user.Win, user.Lose, user.Ruby);
             }
 
             var rectHolder = holder.transform as RectTransform;
@@ -135,17 +135,17 @@ public class FriendListFB : MonoBehaviour {
     }
 
     void OnUpdateFriendList() {
-        var items = OnlineMessageController.Instance.GetUserInfos();
-        if (items != null && items.Count > 0) {
-            foreach (PlayerInfo info in items) {
+        var infos = OnlineMessageController.Instance.GetUserInfos();
+        if (infos != null && infos.Count > 0) {
+            foreach (PlayerInfo info in infos) {
                 // Status entries are matched by FBId, so friends keyed by user id get no status
                 // updates.
-                if (this.items.ContainsKey(info.FBId)) {
+                if (items.ContainsKey(info.FBId)) {
                     if (info.IsOnline) {
-                        this.items[info.FBId].EnabledInvite(true);
-                        this.items[info.FBId].SetScore(info.Score, info.Win, info.Lose, info.Ruby);
+                        items[info.FBId].EnabledInvite(true);
+                        items[info.FBId].SetScore(info.Score, info.Win, info.Lose, info.Ruby);
                     } else {
-                        this.items[info.FBId].EnabledInvite(false);
+                        items[info.FBId].EnabledInvite(false);
                     }
                 }
             }

@@ -4,16 +4,16 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class FriendRequestItem : MonoBehaviour {
-    User o;
+    User user;
     public Text nameText;
     public Image avatar;
     public GameObject buttons;
 
-    public void SetData(User o) {
-        this.o = o;
-        nameText.text = o.NickName;
-        if (o.FBId.Length>0) {
-            FacebookController.instance.GetImage(MenuOnline.Instance, avatar, o.FBId, false);
+    public void SetData(User user) {
+        this.user = user;
+        nameText.text = user.NickName;
+        if (user.FBId.Length>0) {
+            FacebookController.instance.GetImage(MenuOnline.Instance, avatar, user.FBId, false);
         }
     }
 
@@ -33,16 +33,16 @@ public class FriendRequestItem : MonoBehaviour {
     /// </summary>
     IEnumerator SendStatus(bool isAccept) {
         Dictionary<string, string> dic = new Dictionary<string, string>();
-        dic.Add("frid", o.UserId.ToString());
+        dic.Add("frid", user.UserId.ToString());
         dic.Add("isApproved", (isAccept ? 1 : 0).ToString());
-        WWW ww = ClientUser.PosService("AnswerFriendRequest", dic);
-        yield return ww;
-        if (ww.error==null || ww.error.Length == 0) {
-            ClientUser.frequest.Remove(o);
+        WWW www = ClientUser.PostService("AnswerFriendRequest", dic);
+        yield return www;
+        if (www.error==null || www.error.Length == 0) {
+            ClientUser.frequest.Remove(user);
             if (isAccept) {
-                Toast.instance.ShowMessage("You and " + o.NickName + " are friend!", 1.5f);
+                Toast.instance.ShowMessage("You and " + user.NickName + " are friend!", 1.5f);
             } else {
-                Toast.instance.ShowMessage("You have denied " + o.NickName + "!", 1.5f);
+                Toast.instance.ShowMessage("You have denied " + user.NickName + "!", 1.5f);
             }
             MailPanel.instance.RemoveItem(gameObject);
         } else {

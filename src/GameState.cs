@@ -17,7 +17,7 @@ public class GameState
     public static OnlineLevel onlineLevel;
 
     public static int unlockedWorld = -1;
-    public static int unlockedSubWord = -1;
+    public static int unlockedSubWorld = -1;
     public static int unlockedLevel = -1;
 
     public static float timeOnline = 3;

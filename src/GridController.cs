@@ -31,7 +31,7 @@ public abstract class GridController : MonoBehaviour
 
     protected abstract bool CheckFinishedGame(List<GridCell> lsFinishedCells);
     protected abstract void FinishGame(List<GridCell> lsFinishedCells);
-    protected abstract bool CanMove(int row, int cell);
+    protected abstract bool CanMove(int row, int col);
     protected abstract GridCell FindNearestCell(GridCell currentCell, Vector2 pos, Vector2 mouseDownPos);
 
     protected virtual void Start()
@@ -203,9 +203,9 @@ public abstract class GridController : MonoBehaviour
         matrix[currentCell.row, currentCell.col] = matrix[targetCell.row, targetCell.col];
         matrix[targetCell.row, targetCell.col] = temp;
 
-        RectTransform rodTemp = items[currentCell.row, currentCell.col];
+        RectTransform tempItem = items[currentCell.row, currentCell.col];
         items[currentCell.row, currentCell.col] = items[targetCell.row, targetCell.col];
-        items[targetCell.row, targetCell.col] = rodTemp;
+        items[targetCell.row, targetCell.col] = tempItem;
         Vector2 pos = GetCellPos(targetCell);
         pos.y -= wordOffset;
         Vector2 pos1 = GetCellPos(currentCell);

@@ -33,12 +33,12 @@ public class LoginPanel : MonoBehaviour {
             go.transform.GetChild(0).GetComponent<Image>().sprite = sp;
             go.SetActive(true);
             // Copy of count so each listener keeps its own avatar index.
-            int tmpI = count;
+            int avatarIndex = count;
             count++;
             go.GetComponent<Button>().onClick.AddListener(() => {
-                avatar.sprite = OnlineMessageController.Instance.avatars[tmpI];
+                avatar.sprite = OnlineMessageController.Instance.avatars[avatarIndex];
                 avatarPanel.SetActive(false);
-                currentAvatar = tmpI;
+                currentAvatar = avatarIndex;
             });
         }
         avatarItem.SetActive(false);
@@ -123,7 +123,7 @@ public class LoginPanel : MonoBehaviour {
     /// </summary>
     IEnumerator GetCountry() {
         yield return ClientUser.Init();
-        WWW www = ClientUser.PosService("Country", null);
+        WWW www = ClientUser.PostService("Country", null);
         yield return www;
         if (www.error == null || www.error.Length == 0) {
             // Reads a flat JSON object by hand, since JsonUtility cannot fill a Dictionary; a
@@ -132,12 +132,12 @@ public class LoginPanel : MonoBehaviour {
             countries = new CountryJson();
             countries.Countries = new Dictionary<string, string>();
             string[] arr = st.Replace("\r","").Replace("\n","").Split(',');
-            foreach (string items in arr) {
-                int index = items.IndexOf(":");
+            foreach (string entry in arr) {
+                int colon = entry.IndexOf(":");
                 // Entries without a colon after their first character are skipped.
-                if (index > 0) {
-                    string key = items.Substring(0, index);
-                    string val = items.Substring(index + 1);
+                if (colon > 0) {
+                    string key = entry.Substring(0, colon);
+                    string val = entry.Substring(colon + 1);
                     countries.Countries.Add(key.Trim().TrimEnd('"').TrimStart('"'), val.Trim().TrimEnd('"').TrimStart('"'));
                 }
             }
@@ -180,9 +180,9 @@ public class LoginPanel : MonoBehaviour {
                     go.transform.GetChild(0).GetComponent<Image>().gameObject.SetActive(false);
                 }
 
-                int tmp = count;
+                int itemIndex = count;
                 go.AddComponent<Button>().onClick.AddListener(() => {
-                    OnCountryItemClick(tmp);
+                    OnCountryItemClick(itemIndex);
                 });
                 lsItems.Add(go);
                 count++;

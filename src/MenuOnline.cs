@@ -49,10 +49,10 @@ public class MenuOnline : MonoBehaviour
 	public Button [] tabButtons;
 	public Sprite tabActive, tabDeactived;
 	public Sprite avaiableStatus, friendStatus, invisibleStatus;
-	int activedTapIndex;
+	int activeTabIndex;
 
 	string playerName = string.Empty;
-	int avtIndex = 2;
+	int avatarIndex = 2;
 	PlayerStatus currentStatus;
 	string pendingAction;
 	bool hasDailyGame = false;
@@ -71,7 +71,7 @@ public class MenuOnline : MonoBehaviour
 		dailyGamePanel.SetActive(false);
 		ClientUser.SetId (string.Empty);
 		playerName = PlayerPrefs.GetString ("PLAYER_NAME", string.Empty);
-		avtIndex    = PlayerPrefs.GetInt ("PLAYER_AVT", 2);
+		avatarIndex    = PlayerPrefs.GetInt ("PLAYER_AVT", 2);
 		currentStatus =  (PlayerStatus)PlayerPrefs.GetInt ("CURRENT_STATUS", (int)PlayerStatus.Available);
 		OnlineMessageController.Instance.status = currentStatus;
 		SetStatus ((int)currentStatus);
@@ -87,7 +87,7 @@ public class MenuOnline : MonoBehaviour
 		FacebookController.instance.onFacebookLoginFailed += OnFaceBookLoginFailed;
 		FacebookController.instance.onFacebookLoginUpdateComplete += OnFaceBookUpdateCompleted;
 		FacebookController.instance.onFacebookLoginComplete += OnFaceBookLoginCompleted;
-		FacebookController.instance.onFacebookLoginComplete += OnFacebookLoginComplete;
+		FacebookController.instance.onFacebookLoginComplete += RunPendingAction;
 		FacebookController.instance.onShareLinkComplete += OnShareGameComplete;
 		FacebookController.instance.onAppRequestComplete += OnAppRequestComplete;
 		OnlineMessageController.Instance.OnJoiningToRoom += OnJoiningToRoom;
@@ -230,7 +230,7 @@ public class MenuOnline : MonoBehaviour
 		if (ClientUser.user != null) {
 			dic.Add ("avatar", ClientUser.user.Avatar);
 		}
-		WWW www = ClientUser.PosService ("Login", dic);
+		WWW www = ClientUser.PostService ("Login", dic);
 		yield return www;
 		if (www.error == null || www.error.Length == 0) {
 			LoginData loginData = JsonUtility.FromJson<LoginData>(www.text);
@@ -431,7 +431,7 @@ public class MenuOnline : MonoBehaviour
 		pendingAction = null;
 	}
 	
-	void OnFacebookLoginComplete ()
+	void RunPendingAction ()
 	{
 		if (pendingAction == "share") {
 			FacebookController.instance.ShareLink ();
@@ -464,7 +464,7 @@ public class MenuOnline : MonoBehaviour
 		FacebookController.instance.onFacebookLoginFailed -= OnFaceBookLoginFailed;
 		FacebookController.instance.onFacebookLoginUpdateComplete -= OnFaceBookUpdateCompleted;
 		FacebookController.instance.onFacebookLoginComplete -= OnFaceBookLoginCompleted;
-		FacebookController.instance.onFacebookLoginComplete -= OnFacebookLoginComplete;
+		FacebookController.instance.onFacebookLoginComplete -= RunPendingAction;
 		FacebookController.instance.onShareLinkComplete -= OnShareGameComplete;
 		FacebookController.instance.onAppRequestComplete -= OnAppRequestComplete;
 		OnlineMessageController.Instance.OnJoiningToRoom -= OnJoiningToRoom;
@@ -495,7 +495,7 @@ public class MenuOnline : MonoBehaviour
 		if (tabIndex == 0) {
 			tabIndex = 1;
 		}
-		activedTapIndex = tabIndex;
+		activeTabIndex = tabIndex;
 		for (int i = 0; i < tabPanels.Length; i++) {
 			if (i == tabIndex) {
 				tabPanels [i].SetActive (true);
@@ -505,7 +505,7 @@ public class MenuOnline : MonoBehaviour
 				tabButtons [i].image.sprite = tabDeactived;
 			}
 		}
-		PlayerPrefs.SetInt ("CURRENT_TAB", activedTapIndex);
+		PlayerPrefs.SetInt ("CURRENT_TAB", activeTabIndex);
 		this.tabPanels[tabIndex].SendMessage("LoadList", SendMessageOptions.DontRequireReceiver);
 	}
 	

@@ -267,10 +267,10 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 
 				bot_timeToShowWord = Random.Range(bot_timestart, bot_timestart + Random.Range(0.6f, 1f) * diff * (bot_mind + bot_word.Length / 2f));
 
-				int currentSorce = myPlayer.score - otherPlayer.score;
-				if (Mathf.Abs(currentSorce) >= 20)
+				int scoreDifference = myPlayer.score - otherPlayer.score;
+				if (Mathf.Abs(scoreDifference) >= 20)
 				{
-					bot_timeToShowWord -= 0.5f * bot_timeToShowWord * (currentSorce / 200f);
+					bot_timeToShowWord -= 0.5f * bot_timeToShowWord * (scoreDifference / 200f);
 				}
 			}
         }
@@ -598,18 +598,18 @@ public class MultiplayerController : MonoBehaviour, IPunObservable
 		loserScore.text = player.score.ToString();
 	}
 
-    public IEnumerator CheckAnswerOnlineLevel(string word, TextPreview textPreview, int OnlineLevelId, bool existed)
+    public IEnumerator CheckAnswerOnlineLevel(string word, TextPreview textPreview, int onlineLevelId, bool existed)
     {
-        WWW ww = ClientUser.GetTranslateService(word);
-        yield return ww;
-        if (ww.error == null || ww.error.Length == 0)
+        WWW www = ClientUser.GetTranslateService(word);
+        yield return www;
+        if (www.error == null || www.error.Length == 0)
         {
-            if (ClientUser.IsValidTranslate(ww.text, word))
+            if (ClientUser.IsValidTranslate(www.text, word))
             {
                 this.SetCorrect(word, textPreview);
                 if (!existed)
                 {
-                    yield return ClientUser.AddWord(word, 1, OnlineLevelId);
+                    yield return ClientUser.AddWord(word, 1, onlineLevelId);
                 }
             }
             else

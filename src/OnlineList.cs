@@ -75,17 +75,17 @@ public class OnlineList : MonoBehaviour
 	{
 		Dictionary<string, string> dic = new Dictionary<string, string>();
 		dic.Add("pageIndex", "0");
-		WWW www1 = ClientUser.PosService("GetListInviteable", dic);
-		yield return www1;
-		if (www1.error == null || www1.error.Length == 0)
+		WWW www = ClientUser.PostService("GetListInviteable", dic);
+		yield return www;
+		if (www.error == null || www.error.Length == 0)
 		{
-			foreach (var item in items.Keys)
+			foreach (var key in items.Keys)
 			{
-				GameObject.Destroy(items[item].gameObject);
+				GameObject.Destroy(items[key].gameObject);
 			}
 			items.Clear();
 
-			var onlineUser = JsonUtility.FromJson<UserData>(www1.text);
+			var onlineUser = JsonUtility.FromJson<UserData>(www.text);
 			foreach (User usr in onlineUser.Users)
 			{
 				string key = usr.Id;
@@ -119,18 +119,18 @@ public class OnlineList : MonoBehaviour
 		List<PlayerInfo> infos = OnlineMessageController.Instance.GetUserInfos();
 		if (infos != null && infos.Count > 0)
 		{
-			foreach (PlayerInfo i in infos)
+			foreach (PlayerInfo info in infos)
 			{
-				if (items.ContainsKey(i.FBId))
+				if (items.ContainsKey(info.FBId))
 				{
-					if (i.IsOnline)
+					if (info.IsOnline)
 					{
-						items[i.FBId].EnabledInvite(true);
-						items[i.FBId].SetScore(i.Score, i.Win, i.Lose, i.Ruby);
+						items[info.FBId].EnabledInvite(true);
+						items[info.FBId].SetScore(info.Score, info.Win, info.Lose, info.Ruby);
 					}
 					else
 					{
-						items[i.FBId].EnabledInvite(false);
+						items[info.FBId].EnabledInvite(false);
 					}
 				}
 			}

@@ -163,9 +163,9 @@ public class OnlineMessageController : MonoBehaviour
         }
     }
 
-    public void AcceptStatus(string playerId, bool isAccected, System.Action OnSendOK, System.Action OnSendFailed)
+    public void AcceptStatus(string playerId, bool isAccepted, System.Action OnSendOK, System.Action OnSendFailed)
     {
-        StartCoroutine(SendAcceptStatus(playerId, isAccected, OnSendOK, OnSendFailed));
+        StartCoroutine(SendAcceptStatus(playerId, isAccepted, OnSendOK, OnSendFailed));
     }
 
     public void SendInvitePlay(string toId, string msg, int bet, System.Action OnSendOK, System.Action OnSendFailed)
@@ -189,7 +189,7 @@ public class OnlineMessageController : MonoBehaviour
     private IEnumerator SendCancelPlayOnline()
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
-        var w = ClientUser.PosService("CancelPlayOnline", dic);
+        var w = ClientUser.PostService("CancelPlayOnline", dic);
         yield return w;
     }
 
@@ -208,7 +208,7 @@ public class OnlineMessageController : MonoBehaviour
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("bet", bet.ToString());
-        var w = ClientUser.PosService("PlayOnline", dic);
+        var w = ClientUser.PostService("PlayOnline", dic);
         yield return w;
         if (w.error != null && w.error.Length > 0)
         {
@@ -251,7 +251,7 @@ public class OnlineMessageController : MonoBehaviour
         Dictionary<string, string> dic = new Dictionary<string, string>();
         // The server gets 2 for accepted and 3 for refused.
         dic.Add("result", (isAccepted ? 2 : 3).ToString());
-        var w = ClientUser.PosService("SetRequestStatus", dic);
+        var w = ClientUser.PostService("SetRequestStatus", dic);
         yield return w;
         // A body of "false" counts as a failure, the same as a transport error.
         if ((w.error != null && w.error.Length > 0) || w.text == "false")
@@ -288,7 +288,7 @@ public class OnlineMessageController : MonoBehaviour
         dic.Add("toId", toId);
         dic.Add("msg", msg);
         dic.Add("bet", bet.ToString());
-        var w = ClientUser.PosService("SendRequest", dic);
+        var w = ClientUser.PostService("SendRequest", dic);
         yield return w;
         if (w.error != null && w.error.Length > 0)
         {
@@ -327,7 +327,7 @@ public class OnlineMessageController : MonoBehaviour
         }
 
         dic.Add("status", ((int)status).ToString());
-        var w = ClientUser.PosService("CheckStatus", dic);
+        var w = ClientUser.PostService("CheckStatus", dic);
         yield return w;
         if (w.error == null || w.error.Trim().Length == 0)
         {
@@ -402,7 +402,7 @@ public class OnlineMessageController : MonoBehaviour
         dic.Add("score", score + "");
         dic.Add("otherScore", otherScore + "");
         dic.Add("ruby", ruby + "");
-        var w = ClientUser.PosService("SubmitScore", dic);
+        var w = ClientUser.PostService("SubmitScore", dic);
         yield return w;
         if (w.error != null && w.error.Length > 0 && trycount < 2)
         {

@@ -112,7 +112,7 @@ public class PuzzleController : GridController
         matrix = new char[ROWS, COLS];
 
         System.Collections.Generic.List<GridCell> cells = new System.Collections.Generic.List<GridCell> ();
-        System.Collections.Generic.List<int> fixedAbledCell = new System.Collections.Generic.List<int> ();
+        System.Collections.Generic.List<int> rockCandidates = new System.Collections.Generic.List<int> ();
         for (int row = 0; row < ROWS; ++row) {
             for (int col = 0; col < COLS; col++) {
                 matrix [row, col] = '\0';
@@ -120,20 +120,20 @@ public class PuzzleController : GridController
                 // Blocked cells are placed only in the inner area: rows 2 to ROWS-3 and columns 2
                 // to COLS-2, leaving the edges open.
                 if (row>1 && row<ROWS-2 && col>1 && col<COLS-1)
-                    fixedAbledCell.Add (cells.Count - 1);
+                    rockCandidates.Add (cells.Count - 1);
             }
         }
         // Each blocked cell is taken from the candidate list once, so at most as many are placed
         // as there are candidates.
-        if (currentLevel.rock > 0 && fixedAbledCell.Count > 0) {
+        if (currentLevel.rock > 0 && rockCandidates.Count > 0) {
             System.Collections.Generic.List<int> lstRemovingCells = new System.Collections.Generic.List<int> ();
             for (int i = 0; i < currentLevel.rock; i++) {
-                if (fixedAbledCell.Count > 0) {
-                    int index = UnityEngine.Random.Range (0, fixedAbledCell.Count);
-                    int cellIndex = fixedAbledCell [index];
+                if (rockCandidates.Count > 0) {
+                    int index = UnityEngine.Random.Range (0, rockCandidates.Count);
+                    int cellIndex = rockCandidates [index];
                     GridCell gridCell = cells [cellIndex];
                     matrix [gridCell.row, gridCell.col] = 'x';
-                    fixedAbledCell.RemoveAt (index);
+                    rockCandidates.RemoveAt (index);
                     lstRemovingCells.Add (cellIndex);
                 } else
                     break;
@@ -169,10 +169,10 @@ public class PuzzleController : GridController
         foreach (GridCell cell in cells)
         {
             int rd = UnityEngine.Random.Range(0, cells.Count);
-            GridCell rd_cell = cells[rd];
+            GridCell randomCell = cells[rd];
             char tmp = matrix[cell.row, cell.col];
-            matrix[cell.row, cell.col] = matrix[rd_cell.row, rd_cell.col];
-            matrix[rd_cell.row, rd_cell.col] = tmp;
+            matrix[cell.row, cell.col] = matrix[randomCell.row, randomCell.col];
+            matrix[randomCell.row, randomCell.col] = tmp;
         }
 
         // One answer slot per letter, with its text hidden until the win animation; separators get
@@ -249,7 +249,7 @@ public class PuzzleController : GridController
         bool pass = true;
         foreach (string s in words)
         {
-            bool flag_can_pass = false;
+            bool wordFound = false;
             for (int i = 0; i < ROWS; ++i)
             {
                 for (int j = 0; j < COLS; ++j)
@@ -269,7 +269,7 @@ public class PuzzleController : GridController
                         {
                             for (l = 0; l < k; ++l)
                                 destCells.Add(new GridCell(i, j - l));
-                            flag_can_pass = true;
+                            wordFound = true;
                             break;
                         }
                         k = 0;
@@ -283,7 +283,7 @@ public class PuzzleController : GridController
                         {
                             for (l = 0; l < k; ++l)
                                 destCells.Add(new GridCell(i, j + l));
-                            flag_can_pass = true;
+                            wordFound = true;
                             break;
                         }
                         k = 0;
@@ -297,7 +297,7 @@ public class PuzzleController : GridController
                         {
                             for (l = 0; l < k; ++l)
                                 destCells.Add(new GridCell(i - l, j));
-                            flag_can_pass = true;
+                            wordFound = true;
                             break;
                         }
                         k = 0;
@@ -311,15 +311,15 @@ public class PuzzleController : GridController
                         {
                             for (l = 0; l < k; ++l)
                                 destCells.Add(new GridCell(i + l, j));
-                            flag_can_pass = true;
+                            wordFound = true;
                             break;
                         }
                     }
                 }
-                if (flag_can_pass) break;
+                if (wordFound) break;
             }
             // One word not found fails the whole check, even when the others matched.
-            pass &= flag_can_pass;
+            pass &= wordFound;
         }
         return pass;
     }
@@ -359,10 +359,10 @@ public class PuzzleController : GridController
             iTween.ScaleTo (items[cell.row, cell.col].gameObject, 1.01f*Vector3.one, 0.5f);
         }
         yield return new WaitForSeconds (1f);
-        Vector3[] arraypos = new Vector3[lsFinishedCells.Count];
+        Vector3[] startPositions = new Vector3[lsFinishedCells.Count];
         for (int i=0; i<lsFinishedCells.Count; i++) {
             RectTransform rect = items [lsFinishedCells [i].row, lsFinishedCells [i].col];
-            arraypos [i] = rect.position;
+            startPositions [i] = rect.position;
         }
         int animIndex = 0;
         for (int step = 0; step < 10; step++) {
@@ -376,7 +376,7 @@ public class PuzzleController : GridController
                 RectTransform tr = (RectTransform)lsTextWord [animIndex].transform;
                 // Stops at 9/10 of the way; the tiles are then hidden and the slot letters shown
                 // in their place.
-                rect.position = Vector3.Lerp (arraypos [i], tr.position, step / 10f);
+                rect.position = Vector3.Lerp (startPositions [i], tr.position, step / 10f);
                 animIndex++;
                 yield return new WaitForEndOfFrame ();
             }

@@ -10,7 +10,7 @@ using System.IO;
 public class PuzzleMenu : BaseController
 {
     public GameObject levelItem;
-    System.Collections.Generic.List<string> listDownLoad = new System.Collections.Generic.List<string>();
+    System.Collections.Generic.List<string> downloadedPackIds = new System.Collections.Generic.List<string>();
     PuzzlePacks packs;
     System.Collections.Generic.List<GameObject> items = new System.Collections.Generic.List<GameObject> ();
     // Start is called before the first frame update
@@ -42,7 +42,7 @@ public class PuzzleMenu : BaseController
         return path;
     }
     System.Collections.IEnumerator ReadPackOnline(){
-        WWW www = ClientUser.PosService ("PuzzlePacks");
+        WWW www = ClientUser.PostService ("PuzzlePacks");
         yield return www;
 
         // On success the catalogue is cached to disk; on error the cached copy is used, or an
@@ -67,7 +67,7 @@ public class PuzzleMenu : BaseController
         string filename =  GetDataFile("pack_downloads.txt");
         // Downloaded pack ids are kept as one comma-separated line of text.
         if (File.Exists (filename))
-            listDownLoad.AddRange(File.ReadAllText (filename).Split (','));
+            downloadedPackIds.AddRange(File.ReadAllText (filename).Split (','));
         items.Clear ();
         // With empty or invalid JSON no rows are created.
         packs = JsonUtility.FromJson<PuzzlePacks> (json);
@@ -77,7 +77,7 @@ public class PuzzleMenu : BaseController
                 GameObject item = Instantiate (levelItem, levelItem.transform.parent);
                 item.gameObject.SetActive (true);
                 item.transform.Find ("name").GetComponent<Text> ().text = pack.name;
-                if (listDownLoad.Contains (pack.id.ToString ())) {
+                if (downloadedPackIds.Contains (pack.id.ToString ())) {
                     PuzzleUser user = new PuzzleUser ();
                     if (CPlayerPrefs.HasKey ("PUZZLE_LEVEL" + pack.id.ToString ()))
                         user = JsonUtility.FromJson<PuzzleUser> (CPlayerPrefs.GetString ("PUZZLE_LEVEL" + pack.id.ToString ()));
@@ -101,7 +101,7 @@ public class PuzzleMenu : BaseController
         }
     }
     public void OnButtonClick(int index){
-        if (listDownLoad.Contains (packs.packs [index].id.ToString ())) {
+        if (downloadedPackIds.Contains (packs.packs [index].id.ToString ())) {
             Sound.instance.PlayButton();
             PuzzleController.currentPack = packs.packs [index];
             SceneManager.LoadScene ("WordPuzzle");
@@ -127,9 +127,9 @@ public class PuzzleMenu : BaseController
         }
         // The downloaded list is saved after the loop ends, so leaving the scene mid-download
         // leaves the pack marked as not downloaded.
-        listDownLoad.Add (packs.packs [index].id.ToString ());
+        downloadedPackIds.Add (packs.packs [index].id.ToString ());
         string packFile =  GetDataFile("pack_downloads.txt");
-        File.WriteAllText (packFile, string.Join (",", listDownLoad.ToArray ()));
+        File.WriteAllText (packFile, string.Join (",", downloadedPackIds.ToArray ()));
         items[index].transform.Find ("action").GetComponentInChildren<Text> ().text = "PLAY";
     }
 

@@ -52,26 +52,26 @@ public class SwapWordController : GridController
         }
 
         // Swaps rows 0 and 1 in COLS/2 distinct columns; 5 columns give 2 swapped columns.
-        int rand = COLS/2;
-        System.Collections.Generic.List<int> checkDups = new System.Collections.Generic.List<int>();
+        int swapsLeft = COLS/2;
+        System.Collections.Generic.List<int> columns = new System.Collections.Generic.List<int>();
         for (int i = 0; i < COLS; i++)
-            checkDups.Add(i);
-        while (rand > 0)
+            columns.Add(i);
+        while (swapsLeft > 0)
         {
-            int index = UnityEngine.Random.Range(0, checkDups.Count);
-            int cellIndex = checkDups[index];
-            checkDups.RemoveAt(index);
-            char tmp = matrix[0, cellIndex];
-            matrix[0, cellIndex] = matrix[1, cellIndex];
-            matrix[1, cellIndex] = tmp;
-            --rand;
+            int index = UnityEngine.Random.Range(0, columns.Count);
+            int col = columns[index];
+            columns.RemoveAt(index);
+            char tmp = matrix[0, col];
+            matrix[0, col] = matrix[1, col];
+            matrix[1, col] = tmp;
+            --swapsLeft;
         }
         levelText.text = (currentLevel + 1).ToString () + "/" + GameState.bonusPack.levels.Count.ToString ();
         progressEnd.gameObject.SetActive (false);
         progressValue.localScale = new Vector3 (0, 1, 1);
     }
 
-    protected override bool CanMove(int row, int cell)
+    protected override bool CanMove(int row, int col)
     {
         return true;
     }

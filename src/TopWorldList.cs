@@ -42,7 +42,7 @@ public class TopWorldList : MonoBehaviour
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("pageIndex", "0");
-        var w = ClientUser.PosService(NetWorkFunction, dic);
+        var w = ClientUser.PostService(NetWorkFunction, dic);
         yield return w;
         if (w.error == null || w.error.Length == 0)
         {

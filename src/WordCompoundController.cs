@@ -79,11 +79,11 @@ public class WordCompoundController : MonoBehaviour {
             RectTransform rect = dest.transform as RectTransform;
             destItems.Add(rect);
             int rowIndex = i / 2;
-            int columIndex = i % 2;
+            int columnIndex = i % 2;
             // Columns sit half a slot width either side of the template; rows are stacked downward
             // from an offset of half the row count, e.g. with 3 rows row 0 sits 1.5 heights above
             // the template.
-            rect.anchoredPosition = (destItem.transform as RectTransform).anchoredPosition + new Vector2((columIndex - 0.5f) * rect.rect.width, (-rowIndex + rowNumber / 2f) * rect.rect.height);
+            rect.anchoredPosition = (destItem.transform as RectTransform).anchoredPosition + new Vector2((columnIndex - 0.5f) * rect.rect.width, (-rowIndex + rowNumber / 2f) * rect.rect.height);
 
             // The time limit and the reward are the sums over all levels in the pack.
             totalTime += pack.levels[i].time;
@@ -155,7 +155,7 @@ public class WordCompoundController : MonoBehaviour {
         gameStatus = GameStatus.Playing;
     }
 
-    Vector2 GetPointPostion(RectTransform point)
+    Vector2 GetPointPosition(RectTransform point)
     {
         // Centre of the item in the container's local space, the same space as the converted mouse
         // position.
@@ -168,7 +168,7 @@ public class WordCompoundController : MonoBehaviour {
     /// </summary>
     bool PointInObject(RectTransform rect, Vector2 point)
     {
-        Vector2 pos = GetPointPostion(rect);
+        Vector2 pos = GetPointPosition(rect);
         Vector2 size = rect.sizeDelta;
 
         if (pos.x - size.x / 2 <= point.x &&
@@ -323,13 +323,13 @@ public class WordCompoundController : MonoBehaviour {
         obj.GetComponent<Text>().text = pack.levels[int.Parse(arrIndex[0])].words[0];
         obj.GetComponent<Text>().color = correctColor;
 
-       Image[] childs =  destItems[idx].GetChild(1).GetComponentsInChildren<Image>();
+       Image[] images =  destItems[idx].GetChild(1).GetComponentsInChildren<Image>();
         // Six frames alternate yellow and white, about half a second of blinking.
         for (int i =0; i< 6; i++)
         {
-            for(int j = 0; j < childs.Length; j++)
+            for(int j = 0; j < images.Length; j++)
             {
-                childs[j].color = i % 2 == 0 ? Color.yellow : Color.white;
+                images[j].color = i % 2 == 0 ? Color.yellow : Color.white;
             }
 
             yield return new WaitForSeconds(0.08f);
@@ -411,7 +411,7 @@ public class WordCompoundController : MonoBehaviour {
         }
 
         dic.Add("lsid", string.Join(",",lsId.ToArray()));
-        WWW www = ClientUser.PosService("SubmitWordCompoundScore", dic);
+        WWW www = ClientUser.PostService("SubmitWordCompoundScore", dic);
         yield return www;
     }
 

@@ -74,7 +74,7 @@ public class WordMatchController : MonoBehaviour {
     {
         if(currentLine == null)
         {
-            Vector2 pos = GetPointPostion(point);
+            Vector2 pos = GetPointPosition(point);
             // A line is only created when none is in progress.
             currentLine = (RectTransform)Instantiate(line, line.transform.parent).transform;
             currentLine.gameObject.SetActive(true);
@@ -87,7 +87,7 @@ public class WordMatchController : MonoBehaviour {
       
     }
 
-    Vector2 GetPointPostion(RectTransform point)
+    Vector2 GetPointPosition(RectTransform point)
     {
         // Points sit inside a parent, so the parent's offset is added; this is correct only for
         // that one level of nesting.
@@ -163,7 +163,7 @@ public class WordMatchController : MonoBehaviour {
             RectTransform rect = GetMouseOverObject();
             if (rect != null && rect.name != sourceName && CanConnect(rect.name))
             {
-                UpdateLine(currentLine, GetPointPostion(rect));
+                UpdateLine(currentLine, GetPointPosition(rect));
                 lines.Add(currentLine.gameObject);
                 currentLine = null;
             }
@@ -196,7 +196,7 @@ public class WordMatchController : MonoBehaviour {
             RectTransform rect = GetObjectAtPoint(pos);
             if (rect != null && CanConnect(rect.name))
             {
-                UpdateLine(currentLine, GetPointPostion(rect));
+                UpdateLine(currentLine, GetPointPosition(rect));
             }
             else
             {

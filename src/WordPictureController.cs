@@ -97,7 +97,7 @@ public class WordPictureController : MonoBehaviour {
     
     IEnumerator LoadLevel()
     {
-		WWW www = ClientUser.PosService("GetWordPicLevel");
+		WWW www = ClientUser.PostService("GetWordPicLevel");
 		yield return www;
 		pack = null;
 		// The letter tile width taken from the template; ShowLevel scales every slot from it.
@@ -341,7 +341,7 @@ public class WordPictureController : MonoBehaviour {
     {
 		Dictionary<string, string> dic = new Dictionary<string, string>();
 		dic.Add("lvid", pack.packid.ToString());
-		WWW www = ClientUser.PosService("SubmitWordPicScore", dic);
+		WWW www = ClientUser.PostService("SubmitWordPicScore", dic);
 		yield return www;
     }
 
