@@ -25,11 +25,20 @@ public abstract class GameTest : IDisposable
 
     protected GameTest (double botAfter = 2)
     {
-        int http = FreePort (), photon = FreePort ();
-        server = new GameServer (http, photon, botAfter);
-        server.Start ();
-        serverUrl = "http://127.0.0.1:" + http;
-        photonAddress = "127.0.0.1:" + photon;
+        for (int tries = 1; ; tries++) {
+            int http = FreePort (), photon = FreePort ();
+            server = new GameServer (http, photon, botAfter);
+            try {
+                server.Start ();
+            } catch (Exception e) when (tries < 5 && (e is SocketException || e is HttpListenerException)) {
+                // A chosen port was taken before the stand-in started on it (or both ports came out the same): take two others.
+                server.Stop ();
+                continue;
+            }
+            serverUrl = "http://127.0.0.1:" + http;
+            photonAddress = "127.0.0.1:" + photon;
+            break;
+        }
         Environment.SetEnvironmentVariable ("WORDGAME_SERVER", serverUrl);
         Environment.SetEnvironmentVariable ("PHOTON_SERVER", photonAddress);
         Environment.SetEnvironmentVariable ("UNITY_DATA_PATH", dataPath);
